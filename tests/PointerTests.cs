@@ -1,0 +1,20 @@
+using NUnit.Framework;
+
+[TestFixture]
+public unsafe class PointerTests
+{
+    // The offsets are those of a 32-bit process: the program's list {head @0, tail @4, current @8}
+    // is filled and walked by its own routines.
+    [Test]
+    public void ListRunsWith4BytePointers()
+    {
+        Assert.AreEqual(4, sizeof(void*));
+        var list = (n*)Module.@new(12);
+        Module.adh(list);
+        Module.ps(list);
+        Module.ps(list);
+        Assert.AreEqual(2, Module.aat(list));
+        Module.aas(list);
+        Module.delete(list);
+    }
+}

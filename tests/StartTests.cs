@@ -1,0 +1,165 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using NUnit.Framework;
+
+[TestFixture]
+public unsafe class StartTests
+{
+    static string[] walk;
+    static int walkExit;
+    static string walkStage = Path.Combine(Path.GetTempPath(), "walk.stg");
+
+    // The program under this same 32-bit Mono, cwd ../data; its stdout lines, with draws and plays printed.
+    static int Run(string keys, out string[] lines)
+    {
+        var si = new ProcessStartInfo("/proc/self/exe", Path.GetFullPath("Program.exe"))
+        {
+            WorkingDirectory = "../data",
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+        };
+        si.EnvironmentVariables["HOST_KEYS"] = keys;
+        si.EnvironmentVariables["HOST_OPEN"] = walkStage;
+        si.EnvironmentVariables["HOST_DRAW"] = "1";
+        si.EnvironmentVariables["HOST_SOUND"] = "1";
+        using (var p = Process.Start(si))
+        {
+            lines = p.StandardOutput.ReadToEnd().Split('\n');
+            p.WaitForExit();
+            return (p.ExitCode);
+        }
+    }
+
+    // data/keys/walk.txt, run once for the tests that read it; the stage edit opens a copy of stage/1.stg.
+    static string[] Walk()
+    {
+        if (walk == null)
+        {
+            File.Copy("../data/stage/1.stg", walkStage, true);
+            walkExit = Run("keys/walk.txt", out walk);
+        }
+
+        return (walk);
+    }
+
+    static int[] Chips(string file)
+    {
+        var b = File.ReadAllBytes(file);
+        return (Enumerable.Range(0, 2700).Select(i => System.BitConverter.ToInt32(b, i * 4)).ToArray());
+    }
+
+    // J1: the key file ends at once, so the window closes on the first frame: the title is drawn once,
+    // WM_CLOSE, WM_QUIT, everything is released and Main returns 0.
+    [Test]
+    public void StartsAndQuits()
+    {
+        Assert.AreEqual(0, Run("/dev/null", out var lines));
+        Assert.AreEqual(7, lines.Count(l => l.StartsWith("draw sprite")));
+    }
+
+    // J2: each scene draws at its own height (title 0, story 100, select 200, edit 300, ending 400), the
+    // game draws the hero, a scene with music starts it (+), the edit's box asks (B): the walk goes
+    // title, option (the title anew), stage edit, title, story, select, game, ending, title and quits.
+    [Test]
+    public void WalkVisitsEveryScene()
+    {
+        var seq = "";
+        foreach (var l in Walk())
+        {
+            int row = System.Array.IndexOf(new[] { "0", "100", "200", "300", "400" }, l.Split(' ').Last());
+            var c = l.StartsWith("sound: play") && l.EndsWith("loop") ? "+"
+                : l.StartsWith("draw sprite") && row >= 0 ? "TSPEN".Substring(row, 1)
+                : l.Contains("chara.x") ? "G" : l.StartsWith("MessageBoxA") ? "B" : "";
+            if (!seq.EndsWith(c))
+            {
+                seq += c;
+            }
+        }
+
+        Assert.AreEqual(0, walkExit);
+        Assert.AreEqual("+T+TEB+T+SPG+N+T", seq);
+    }
+
+    // J12: in the walk's stage edit, UP UP D deletes chip number 2 from layer 0 only; ace finds the
+    // change, the box shows the file's name without its extension, YES writes the file.
+    [Test]
+    public void StageEditDeletesAndSaves()
+    {
+        Assert.Contains("MessageBoxA: walk: Save the stage?", Walk());
+        var was = Chips("../data/stage/1.stg");
+        var now = Chips(walkStage);
+        for (int i = 0; i < 2700; ++i)
+        {
+            Assert.AreEqual(i < 900 && was[i] == 2 ? 0 : was[i], now[i]);
+        }
+
+        Assert.AreNotEqual(was, now);
+    }
+
+    // J13: su each frame: the roll (at 480 - frames) rises a line a frame, the animation steps every
+    // 10 frames and wraps after 4 steps.
+    [Test]
+    public void EndingScrollsAndAnimates()
+    {
+        var l = Walk().ToList();
+        int i = l.IndexOf("draw sprite tex.bmp at 0 470");
+        Assert.AreEqual("draw sprite tex.bmp at 0 400", l[i - 1]);
+        Assert.AreEqual("draw sprite tex.bmp at 16 400", l[i + 1]);
+        Assert.AreEqual("draw sprite tex.bmp at 48 400", l[l.IndexOf("draw sprite tex.bmp at 0 441") + 1]);
+        Assert.AreEqual("draw sprite tex.bmp at 0 400", l[l.IndexOf("draw sprite tex.bmp at 0 440") + 1]);
+    }
+
+    // J14: the option scene takes ib on entry and stays while RET is up.
+    [Test]
+    public void OptionTakesTheSetting()
+    {
+        Module.ks = -1;
+        Module.ib = 3;
+        Module.cb(5);
+        Assert.AreEqual(3, *(int*)((byte*)Module.cs + 4));
+        Assert.AreEqual(5, Module.ca());
+        Module.cb(-1);
+    }
+
+    // ace: a chip of any layer unlike the saved copy (+17324) is a change.
+    [Test]
+    public void ChangeCheck()
+    {
+        var e = (CStageEditScene*)Module.@new(33208);
+        Assert.IsFalse(Module.ace(e));
+        ((int*)((byte*)e + 6524))[2699] = 5;
+        Assert.IsTrue(Module.ace(e));
+        ((int*)((byte*)e + 17324))[2699] = 5;
+        Assert.IsFalse(Module.ace(e));
+        Module.delete(e);
+    }
+
+    // acg: the name after the last '\\', '/' or ':'; acf: the path without the name's extension.
+    [TestCase("C:\\st.g\\a.b.stg", "a.b.stg", "C:\\st.g\\a.b")]
+    [TestCase("/x.y/name", "name", "/x.y/name")]
+    [TestCase("d:e.stg", "e.stg", "d:e")]
+    public void NameAndExtension(string path, string name, string cut)
+    {
+        var e = (CStageEditScene*)Module.@new(33208);
+        var p = (sbyte*)Marshal.StringToHGlobalAnsi(path);
+        Assert.AreEqual(name, Marshal.PtrToStringAnsi((System.IntPtr)Module.acg(e, p)));
+        Module.acf(e, p);
+        Assert.AreEqual(cut, Marshal.PtrToStringAnsi((System.IntPtr)p));
+        Module.delete(e);
+    }
+
+    // ach clears the number on its layer only.
+    [Test]
+    public void DeleteOnOneLayer()
+    {
+        var e = (CStageEditScene*)Module.@new(33208);
+        var c = (int*)((byte*)e + 6524);
+        c[899] = c[900] = c[1799] = c[1800] = 2;
+        c[901] = 3;
+        Module.ach(e, 1, 2);
+        Assert.AreEqual(new[] { 2, 0, 3, 0, 2 }, new[] { c[899], c[900], c[901], c[1799], c[1800] });
+        Module.delete(e);
+    }
+}
