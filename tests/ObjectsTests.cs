@@ -61,7 +61,8 @@ public unsafe class ObjectsTests
         Assert.AreEqual(R(5.375f, 5.875f, 28, 0, 2.5f), R(Module.py(st, V(41, 0, 43)), Module.py(st, V(47, 0, 47)), Module.py(st, V(32, 0, 24)), Module.py(st, V(80, 0, 80)), Module.py(st, V(82, 0, 80))));
     }
 
-    // J4: the hero turns 20 degrees a frame, jumps and lands; vd faces and places it and its box
+    // J4: the hero turns 20 degrees a frame, jumps and lands, HP capped at 1000, a hit changes the animation;
+    // vd faces and places it and its box
     [Test]
     public void HeroTurnsJumpsAndIsPlaced()
     {
@@ -75,6 +76,9 @@ public unsafe class ObjectsTests
         Module.nx(ch);
         for (; !Module.nd((CObject*)ch); ++g) { }
         Assert.AreEqual(new[] { 5, 15 }, new[] { f, g });
+        Module.vp(ch, 1200);
+        Module.vf(ch);
+        Assert.AreEqual(new[] { 1000, 14 }, new[] { Module.wd(ch), *(int*)((byte*)ch + 796) });
         Module.to((CObject*)ch, V(10, 2, 20));
         D3DXVECTOR3 min = V(-1, 0, -1), max = V(1, 2, 3);
         Module.ahu((CObject*)ch, &min, &max);

@@ -487,7 +487,8 @@ internal unsafe partial class Module
     }
 
     // A frame of the game: arrows turn the hero, space jumps, Z (read by wa) readies the orbiting swords,
-    // X throws the first ready one and C calls it back; the hero takes the first item within 10.
+    // X throws the first ready one with a shout (afh) and C calls it back; the hero takes the first item
+    // within 10 with a pose (vg); when his HP is gone he falls (vi) and the title follows.
     public static unsafe int bh(CGameScene *self)
     {
         byte *g = (byte*)self;
@@ -531,6 +532,7 @@ internal unsafe partial class Module
         if (bk('X'))
         {
             afz(sw);
+            afh(ch);
         }
 
         if (bk('C'))
@@ -636,6 +638,7 @@ internal unsafe partial class Module
                 }
 
                 yx(it);
+                vg(ch);
                 ack(ap);
             }
         }
@@ -649,6 +652,7 @@ internal unsafe partial class Module
         ajh((CXFile*)((byte*)st + 80), (D3DXMATRIX*)((byte*)st + 12));
         if (wd(ch) <= 0)
         {
+            vi(ch);
             return (0);
         }
 
