@@ -54,6 +54,18 @@ internal unsafe partial class Module
         return (prev);
     }
 
+    // Ends every node of a list (next pointer at +next) through its deleting destructor.
+    public static unsafe void aan(void *self, int next, delegate*<void*, uint, void*> del)
+    {
+        byte *p = *(byte**)self;
+        while (p != null)
+        {
+            byte *q = *(byte**)(p + next);
+            del(p, 1u);
+            p = q;
+        }
+    }
+
     public static unsafe void od(o *self)
     {
         *(CEnemy**)((byte*)self + 8) = *(CEnemy**)((byte*)*(CEnemy**)((byte*)self + 8) + 1240);
@@ -141,79 +153,37 @@ internal unsafe partial class Module
 
     public static unsafe void aap(l *self)
     {
-        CPointSprite *p = *(CPointSprite**)self;
-        while (p != null)
-        {
-            CPointSprite *next = *(CPointSprite**)((byte*)p + 124);
-            ain(p, 1u);
-            p = next;
-        }
-
+        aan(self, 124, (delegate*<void*, uint, void*>)(delegate*<CPointSprite*, uint, void*>)&ain);
         adf(self);
     }
 
     public static unsafe void aar(m *self)
     {
-        CEfect *p = *(CEfect**)self;
-        while (p != null)
-        {
-            CEfect *next = *(CEfect**)((byte*)p + 232);
-            on(p, 1u);
-            p = next;
-        }
-
+        aan(self, 232, (delegate*<void*, uint, void*>)(delegate*<CEfect*, uint, void*>)&on);
         adg(self);
     }
 
     public static unsafe void aas(n *self)
     {
-        CShot *p = *(CShot**)self;
-        while (p != null)
-        {
-            CShot *next = *(CShot**)((byte*)p + 560);
-            pu(p, 1u);
-            p = next;
-        }
-
+        aan(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&pu);
         adh(self);
     }
 
     public static unsafe void sl(o *self)
     {
-        CEnemy *p = *(CEnemy**)self;
-        while (p != null)
-        {
-            CEnemy *next = *(CEnemy**)((byte*)p + 1240);
-            sm(p, 1u);
-            p = next;
-        }
-
+        aan(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&sm);
         adi(self);
     }
 
     public static unsafe void aaw(q *self)
     {
-        CThing *p = *(CThing**)self;
-        while (p != null)
-        {
-            CThing *next = *(CThing**)((byte*)p + 436);
-            abb(p, 1u);
-            p = next;
-        }
-
+        aan(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&abb);
         adj(self);
     }
 
     public static unsafe void aaz(s *self)
     {
-        CItem *p = *(CItem**)self;
-        while (p != null)
-        {
-            CItem *next = *(CItem**)((byte*)p + 572);
-            abc(p, 1u);
-            p = next;
-        }
-
+        aan(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&abc);
         adk(self);
     }
 
