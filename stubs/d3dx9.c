@@ -62,36 +62,6 @@ float *D3DXMatrixRotationYawPitchRoll(float *o, float yaw, float pitch, float ro
     return D3DXMatrixMultiply(o, o, D3DXMatrixRotationY(m, yaw));
 }
 
-static void swap(float *a, float *b) { float t = *a; *a = *b; *b = t; }
-
-float *D3DXMatrixInverse(float *o, float *det, const float *m)
-{
-    float a[16], r[16], d = 1;
-    memcpy(a, m, 64);
-    ident(r);
-    for (int i = 0; i < 4; i++) {
-        int p = i;
-        for (int j = i + 1; j < 4; j++)
-            if (fabsf(a[j * 4 + i]) > fabsf(a[p * 4 + i])) p = j;
-        if (a[p * 4 + i] == 0) return NULL;
-        if (p != i) {
-            d = -d;
-            for (int k = 0; k < 4; k++) { swap(a + i * 4 + k, a + p * 4 + k); swap(r + i * 4 + k, r + p * 4 + k); }
-        }
-        float v = a[i * 5];
-        d *= v;
-        for (int k = 0; k < 4; k++) { a[i * 4 + k] /= v; r[i * 4 + k] /= v; }
-        for (int j = 0; j < 4; j++) {
-            float f = a[j * 4 + i];
-            if (j != i)
-                for (int k = 0; k < 4; k++) { a[j * 4 + k] -= f * a[i * 4 + k]; r[j * 4 + k] -= f * r[i * 4 + k]; }
-        }
-    }
-    if (det) *det = d;
-    memcpy(o, r, 64);
-    return o;
-}
-
 static float dot(const float *a, const float *b) { return a[0] * b[0] + a[1] * b[1] + a[2] * b[2]; }
 static void cross(float *o, const float *a, const float *b)
 {
