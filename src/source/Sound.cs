@@ -26,22 +26,12 @@ internal unsafe partial class Module
 
     public static unsafe void agx(CSound *self)
     {
-        void *b = *(void**)self;
-        if (b != null)
-        {
-            ((delegate* unmanaged[Cdecl]<void*, uint>)com(b, 2))(b);
-            *(void**)self = null;
-        }
+        ajp((void**)self);
     }
 
     public static unsafe void agq(CDirectSound *self)
     {
-        void *d = *(void**)self;
-        if (d != null)
-        {
-            ((delegate* unmanaged[Cdecl]<void*, uint>)com(d, 2))(d);
-            *(void**)self = null;
-        }
+        ajp((void**)self);
     }
 
     public static unsafe int ReadMMIO(HMMIO__ *hmmioIn, _MMCKINFO *pckInRIFF, tWAVEFORMATEX **ppwfxInfo)
