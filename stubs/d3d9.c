@@ -24,11 +24,12 @@ static HRESULT dv_settex(dev9 *d, DWORD st, void *t)
 
 static HRESULT dv_drawup(dev9 *d, int type, int n, const void *v, int stride)
 {
-    LOG("HOST_DRAW", "draw quad %s at %.2f %.2f %.2f\n", tx_name(d->tex), d->world[12], d->world[13], d->world[14]);
+    LOG("HOST_DRAW", "draw quad %s at %.2f %.2f %.2f colour %08x\n", tx_name(d->tex), d->world[12], d->world[13], d->world[14],
+        (unsigned)*(const uint32_t *)((const char *)v + 12)); /* TLVERTEX: the first vertex's colour */
     return S_OK;
 }
 
-static void *dvt[119] = { [1] = unk_addref, [2] = unk_release, [44] = dv_settf, [65] = dv_settex, [83] = dv_drawup };
+static void *dvt[119] = { [2] = unk_release, [44] = dv_settf, [65] = dv_settex, [83] = dv_drawup };
 
 static HRESULT d9_create(unk *self, int ad, int type, void *wnd, DWORD fl, void *pp, void **out)
 {
@@ -36,7 +37,7 @@ static HRESULT d9_create(unk *self, int ad, int type, void *wnd, DWORD fl, void 
     return S_OK;
 }
 
-static void *d9t[17] = { [1] = unk_addref, [2] = unk_release, [16] = d9_create };
+static void *d9t[17] = { [2] = unk_release, [16] = d9_create };
 
 void *Direct3DCreate9(uint32_t sdk)
 {

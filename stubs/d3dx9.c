@@ -166,7 +166,7 @@ static uint32_t tx_rel(tex *t)
     return unk_release(&t->u);
 }
 
-static void *txv[3] = { 0, unk_addref, tx_rel };
+static void *txv[3] = { [2] = tx_rel };
 
 const char *tx_name(void *t) { return t ? ((tex *)t)->name : "nothing"; }
 
@@ -210,7 +210,7 @@ static HRESULT sp_draw(unk *s, void *t, void *rc, float *c, float *pos, DWORD co
 }
 
 static HRESULT ok(void) { return S_OK; }
-static void *spv[12] = { 0, unk_addref, unk_release, [8] = ok, sp_draw, ok, ok };
+static void *spv[12] = { [2] = unk_release, [8] = ok, sp_draw, ok, ok };
 
 HRESULT D3DXCreateSprite(void *dev, void **out)
 {
@@ -224,7 +224,7 @@ static int fn_text(unk *f, void *sp, const char *s, int n, int32_t *rc, DWORD fm
     return 16;
 }
 
-static void *fnv[15] = { 0, unk_addref, unk_release, [14] = fn_text };
+static void *fnv[15] = { [2] = unk_release, [14] = fn_text };
 
 HRESULT D3DXCreateFontA(void *dev, int h, DWORD w, DWORD wt, DWORD mip, int it, DWORD cs, DWORD op, DWORD q, DWORD pf,
                         const char *face, void **out)
@@ -242,7 +242,7 @@ static uint32_t bf_rel(buf *b)
 }
 
 static void *bf_ptr(buf *b) { return b->p; }
-static void *bfv[4] = { 0, unk_addref, bf_rel, bf_ptr };
+static void *bfv[4] = { [2] = bf_rel, bf_ptr };
 
 /* ---- mesh (positions only, FVF XYZ) and skin info ---- */
 typedef struct { unk u; void *dev; DWORD nv; float *v; char name[64]; } mesh;
@@ -290,7 +290,7 @@ static uint32_t as_rel(aset *s)
     return unk_release(&s->u);
 }
 
-static void *asv[3] = { 0, unk_addref, as_rel };
+static void *asv[3] = { [2] = as_rel };
 
 static uint32_t ac_rel(actl *c)
 {
@@ -346,8 +346,8 @@ static DWORD ac_key(actl *c, DWORD t, int e, double at)
 static HRESULT ac_unkey(actl *c, DWORD t) { c->t[t].key = 0; return S_OK; }
 static HRESULT ac_clone(actl *c, DWORD a, DWORD b, DWORD d, DWORD e, actl **out);
 
-static void *acv[43] = { 0, unk_addref, ac_rel, ac_max, ac_max, ac_max, ac_max, [11] = ac_get, [13] = ac_adv,
-                         [15] = ac_time, ac_set, [21] = ac_pos, ac_en, [30] = ac_key, [34] = ac_unkey, [42] = ac_clone };
+static void *acv[42] = { [2] = ac_rel, ac_max, ac_max, ac_max, ac_max, [11] = ac_get, [13] = ac_adv,
+                         [15] = ac_time, ac_set, [21] = ac_pos, ac_en, [30] = ac_key, [33] = ac_unkey, [41] = ac_clone };
 
 /* a clone shares the sets and the frames they move; its time starts at 0 */
 static HRESULT ac_clone(actl *c, DWORD a, DWORD b, DWORD d, DWORD e, actl **out)
@@ -428,7 +428,7 @@ static void open(char *name)
     }
 }
 
-/* Mesh: vertices, faces (skipped), materials (D3DXMATERIAL, 72 bytes), skin weights */
+/* Mesh: vertices, faces (skipped), materials (D3DXMATERIAL, 72 bytes), skin weights when sk is given */
 static mesh *xmesh(float **mat, DWORD *nm, skin **sk)
 {
     char t[64];
@@ -457,7 +457,7 @@ static mesh *xmesh(float **mat, DWORD *nm, skin **sk)
                 skip();
                 f += 18;
             }
-        } else if (!strcmp(t, "SkinWeights")) {
+        } else if (sk && !strcmp(t, "SkinWeights")) {
             if (!*sk) *sk = com_new(skv, sizeof(skin));
             skin *s = *sk;
             open(t);
@@ -579,15 +579,13 @@ HRESULT D3DXLoadMeshFromXA(const char *file, DWORD opt, void *dev, void **adj, b
 {
     char t[64], *b = xopen(file, dev);
     float *m = NULL;
-    skin *sk = NULL;
     *nm = 0;
     while (b && tok(t) && strcmp(t, "Mesh"));
     if (!b || !*t) {
         free(b);
         return E_FAIL;
     }
-    *out = xmesh(&m, nm, &sk);
-    if (sk) unk_release(&sk->u);
+    *out = xmesh(&m, nm, NULL);
     *mat = com_new(bfv, sizeof(buf));
     (*mat)->p = m;
     free(b);

@@ -2,7 +2,7 @@
    played. With HOST_SOUND set, one line per Play and per Stop with the buffer's byte count. */
 #include "host.h"
 
-typedef struct { unk u; DWORD size, pos; unsigned char data[]; } buf;
+typedef struct { unk u; DWORD size; unsigned char data[]; } buf;
 typedef struct { DWORD dwSize, dwFlags, dwBufferBytes, dwReserved; void *lpwfxFormat; } desc;
 
 static HRESULT b_lock(buf *b, DWORD off, DWORD n, void **p1, DWORD *n1, void **p2, DWORD *n2, DWORD flags)
@@ -28,7 +28,7 @@ static HRESULT b_stop(buf *b)
     return S_OK;
 }
 
-static HRESULT b_setpos(buf *b, DWORD pos) { b->pos = pos; return S_OK; }
+static HRESULT b_setpos(buf *b, DWORD pos) { return S_OK; }
 
 /* IDirectSoundBuffer: Release 2, Lock 11, Play 12, SetCurrentPosition 13, Stop 18, Unlock 19 */
 static void *b_vt[20] = { [2] = unk_release, [11] = b_lock, [12] = b_play, [13] = b_setpos, [18] = b_stop, [19] = b_unlock };

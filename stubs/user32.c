@@ -1,7 +1,7 @@
 /* Stand-in for user32.dll: one window (handle 1) with a message queue; keys replayed from the file
    that HOST_KEYS names, one line of held keys per frame (a line is taken each time PeekMessageA finds
-   the queue empty); at the end of that file the window is sent WM_CLOSE, and DefWindowProcA answers
-   WM_CLOSE by posting WM_QUIT. MessageBoxA prints its text and takes its answer from the file's next
+   the queue empty); at the end of that file the window is sent WM_CLOSE, which DefWindowProcA answers
+   by destroying the window (WM_DESTROY to its procedure); PostQuitMessage posts WM_QUIT. MessageBoxA prints its text and takes its answer from the file's next
    line (YES, NO, OK or CANCEL). Without HOST_KEYS nothing is held and the window stays open.
    A line: key names separated by blanks, "#" starts a comment, "*N" holds the line for N frames;
    a name is one character (a letter or digit: its key) or RET, ESC, SPC, LEFT, UP, RIGHT, DOWN. */
@@ -86,9 +86,11 @@ int UpdateWindow(void *hwnd) { return 1; }
 
 int32_t DefWindowProcA(void *hwnd, uint32_t message, uint32_t wp, int32_t lp)
 {
-    if (message == 0x10) post(0x12); /* WM_CLOSE: the window goes, WM_QUIT */
+    if (message == 0x10) proc(hwnd, 2, 0, 0); /* WM_CLOSE: the window goes, WM_DESTROY */
     return 0;
 }
+
+void PostQuitMessage(int code) { post(0x12); } /* WM_QUIT */
 
 int PeekMessageA(MSG *m, void *hwnd, uint32_t min, uint32_t max, uint32_t remove)
 {

@@ -115,23 +115,21 @@ internal unsafe partial class Module
         ((delegate* unmanaged[Cdecl]<void*, int>)com(sprite, 11))(sprite);
     }
 
-    // a 1x1 quad in the xy plane (position, uv), drawn as a strip
-    public static unsafe void aje(CTexture *self, D3DXMATRIX *World)
+    // a 1x1 quad in the xy plane (TLVERTEX: position, colour (ARGB), uv), drawn as a strip
+    public static unsafe void aje(CTexture *self, D3DXMATRIX *World, uint Color)
     {
-        float *v = stackalloc float[20];
+        TLVERTEX *v = stackalloc TLVERTEX[4];
         for (int i = 0; i < 4; ++i)
         {
-            v[i * 5] = (i & 1) - 0.5f;
-            v[i * 5 + 1] = 0.5f - (i >> 1);
-            v[i * 5 + 2] = 0f;
-            v[i * 5 + 3] = i & 1;
-            v[i * 5 + 4] = i >> 1;
+            mw((D3DXVECTOR3*)pd(v + i), (i & 1) - 0.5f, 0.5f - (i >> 1), 0f);
+            *(uint*)((byte*)(v + i) + 12) = Color;
+            of((D3DXVECTOR2*)((byte*)(v + i) + 16), i & 1, i >> 1);
         }
 
         ((delegate* unmanaged[Cdecl]<void*, uint, D3DXMATRIX*, int>)com(dev, 44))(dev, 256u, World);
         ((delegate* unmanaged[Cdecl]<void*, uint, void*, int>)com(dev, 65))(dev, 0u, *(void**)self);
-        ((delegate* unmanaged[Cdecl]<void*, uint, int>)com(dev, 89))(dev, 0x102u);
-        ((delegate* unmanaged[Cdecl]<void*, int, uint, float*, uint, int>)com(dev, 83))(dev, 5, 2u, v, 20u);
+        ((delegate* unmanaged[Cdecl]<void*, uint, int>)com(dev, 89))(dev, 0x142u);
+        ((delegate* unmanaged[Cdecl]<void*, int, uint, TLVERTEX*, uint, int>)com(dev, 83))(dev, 5, 2u, v, 24u);
     }
 
     // CXFile: mesh @0, its materials @4 (D3DXMATERIAL, 72 bytes) in the buffer @8, count @12, box @16/@28
@@ -211,7 +209,7 @@ internal unsafe partial class Module
         }
 
         *(CSkinXFile**)self = Mesh;
-        ((delegate* unmanaged[Cdecl]<void*, uint, uint, uint, uint, void**, int>)com(ac, 42))(ac, max[0], max[1], max[2], max[3], (void**)((byte*)self + 4));
+        ((delegate* unmanaged[Cdecl]<void*, uint, uint, uint, uint, void**, int>)com(ac, 41))(ac, max[0], max[1], max[2], max[3], (void**)((byte*)self + 4));
     }
 
     public static unsafe MY_HIERARCHY *na(MY_HIERARCHY *self)
@@ -379,8 +377,8 @@ internal unsafe partial class Module
         ((delegate* unmanaged[Cdecl]<void*, uint, void**, int>)com(ac, 11))(ac, Anim, &set);
         ((delegate* unmanaged[Cdecl]<void*, uint, void*, int>)com(ac, 16))(ac, next, set);
         ((delegate* unmanaged[Cdecl]<void*, uint>)com(set, 2))(set);
-        ((delegate* unmanaged[Cdecl]<void*, uint, int>)com(ac, 34))(ac, current);
-        ((delegate* unmanaged[Cdecl]<void*, uint, int>)com(ac, 34))(ac, next);
+        ((delegate* unmanaged[Cdecl]<void*, uint, int>)com(ac, 33))(ac, current);
+        ((delegate* unmanaged[Cdecl]<void*, uint, int>)com(ac, 33))(ac, next);
         ((delegate* unmanaged[Cdecl]<void*, uint, double, int>)com(ac, 21))(ac, next, Time);
         ((delegate* unmanaged[Cdecl]<void*, uint, int, int>)com(ac, 22))(ac, next, 1);
         double now = ((delegate* unmanaged[Cdecl]<void*, double>)com(ac, 15))(ac);

@@ -613,7 +613,7 @@ internal unsafe partial class Module
 
         ahg((CMatrix*)self, *(D3DXVECTOR3*)(e + 76));
         ahq((CMatrix*)self);
-        aje(*(CTexture**)(e + 88), (D3DXMATRIX*)(e + 12));
+        aje(*(CTexture**)(e + 88), (D3DXMATRIX*)(e + 12), (uint)(*(int*)(e + 116) << 24 | *(int*)(e + 124) << 16 | *(int*)(e + 128) << 8 | *(int*)(e + 132)));
     }
 
     public static unsafe void tt(CEfect *self, D3DXMATRIX Mat)
@@ -660,7 +660,7 @@ internal unsafe partial class Module
             *(D3DXMATRIX*)((byte*)self + 12) = Bill;
             ahg((CMatrix*)self, *(D3DXVECTOR3*)((byte*)self + 76));
             ahq((CMatrix*)self);
-            aje(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12));
+            aje(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12), 0xffffffffu);
         }
         else
         {
@@ -685,10 +685,10 @@ internal unsafe partial class Module
         *(D3DXMATRIX*)((byte*)self + 12) = Bill;
         ahg((CMatrix*)self, *(D3DXVECTOR3*)((byte*)self + 76));
         ahq((CMatrix*)self);
-        aje(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12));
+        aje(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12), 0xffffffffu);
     }
 
-    // CPointSprite: +76 position and colour (Point), +92 texture, +96 end, +108 size, +112 speed.
+    // CPointSprite: +76 position and +88 colour (Point), +92 texture, +96 end, +108 size, +112 speed.
     public static unsafe void aib(CPointSprite *self, CTexture *lpTex, D3DXVECTOR3 Position, D3DXVECTOR3 EndPos, float Size, float Speed)
     {
         *(D3DXVECTOR3*)((byte*)self + 76) = Position;
@@ -704,7 +704,7 @@ internal unsafe partial class Module
         D3DXMatrixScaling((D3DXMATRIX*)((byte*)self + 12), size, size, size);
         ahg((CMatrix*)self, *(D3DXVECTOR3*)((byte*)self + 76));
         ahq((CMatrix*)self);
-        aje(*(CTexture**)((byte*)self + 92), (D3DXMATRIX*)((byte*)self + 12));
+        aje(*(CTexture**)((byte*)self + 92), (D3DXMATRIX*)((byte*)self + 12), *(uint*)((byte*)self + 88));
     }
 
     // A frame towards the end; true once there.

@@ -104,8 +104,18 @@ internal unsafe partial class Module
         return (0);
     }
 
+    [DllImport("user32.dll")]
+    public static extern void PostQuitMessage(int p0);
+
+    // WM_DESTROY ends the loop with WM_QUIT; the rest (WM_CLOSE destroys the window) goes to DefWindowProcA.
     public static unsafe int bx(HWND__ *hWnd, uint Msg, uint wParam, int lParam)
     {
+        if (Msg == 2u)
+        {
+            PostQuitMessage(0);
+            return (0);
+        }
+
         return (DefWindowProcA(hWnd, Msg, wParam, lParam));
     }
 
