@@ -1,22 +1,25 @@
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using NUnit.Framework;
 
 [TestFixture]
 public unsafe class StartTests
 {
     static string[] walk;
+    static string[] hill;
     static int walkExit;
     static string walkStage = Path.Combine(Path.GetTempPath(), "walk.stg");
 
-    // The program under this same 32-bit Mono, cwd ../data; its stdout lines, with draws and plays printed.
-    static int Run(string keys, out string[] lines)
+    // The program under this same 32-bit Mono, cwd ../data (or dir); its stdout lines, with draws and plays printed.
+    static int Run(string keys, out string[] lines, string dir = "../data")
     {
         var si = new ProcessStartInfo("/proc/self/exe", Path.GetFullPath("Program.exe"))
         {
-            WorkingDirectory = "../data",
+            WorkingDirectory = dir,
             UseShellExecute = false,
             RedirectStandardOutput = true,
         };
@@ -42,6 +45,44 @@ public unsafe class StartTests
         }
 
         return (walk);
+    }
+
+    // A game on a stage of its own (cwd a copy of data/'s art): west of the hero's start (124, 124) a status
+    // item at x 108, a hill (6) at x 64 and a wall chip at x 24..32; type-0 enemies at x 204 (beside a wall
+    // chip) and at z 204, a boss far off. Keys: to the game, west 170 frames, east 200, south 6, east 5,
+    // ready and throw a sword (it hits the enemy at x 204), 60 more. Its frames start at the hero's draw.
+    static string[][] Hill()
+    {
+        if (hill == null)
+        {
+            var d = Path.Combine(Path.GetTempPath(), "hill");
+            Directory.CreateDirectory(d + "/stage");
+            Directory.CreateDirectory(d + "/model");
+            foreach (var f in Directory.GetFiles("../data/model").Append("../data/tex.bmp").Append("../data/se.wav"))
+            {
+                File.Copy(f, d + f.Substring(7), true);
+            }
+
+            var c = new int[2700];
+            c[15 * 30 + 3] = c[15 * 30 + 26] = 28;
+            c[15 * 30 + 8] = 6;
+            c[1800 + 15 * 30 + 13] = 2;
+            c[900 + 15 * 30 + 25] = c[900 + 25 * 30 + 15] = 1;
+            c[900 + 2 * 30 + 27] = 21;
+            var b = new byte[10800];
+            System.Buffer.BlockCopy(c, 0, b, 0, 10800);
+            File.WriteAllBytes(d + "/stage/1.stg", b);
+            File.WriteAllText(d + "/keys.txt", "RET\nRET\nRET\nLEFT *170\nRIGHT *200\nDOWN *6\nRIGHT *5\nZ\nX\n*60\n");
+            Assert.AreEqual(0, Run(d + "/keys.txt", out hill, d));
+        }
+
+        return (Regex.Split(string.Join("\n", hill), "(?=draw mesh model/chara.x)").Skip(1).Select(f => f.Split('\n')).ToArray());
+    }
+
+    // x, y, z of a frame's lines that contain what
+    static float[][] At(string[] frame, string what)
+    {
+        return (frame.Where(l => l.Contains(what)).Select(l => l.Split(' ').Skip(6).Take(3).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray()).ToArray());
     }
 
     static int[] Chips(string file)
@@ -109,6 +150,43 @@ public unsafe class StartTests
         Assert.AreEqual("draw sprite tex.bmp at 16 400", l[i + 1]);
         Assert.AreEqual("draw sprite tex.bmp at 48 400", l[l.IndexOf("draw sprite tex.bmp at 0 441") + 1]);
         Assert.AreEqual("draw sprite tex.bmp at 0 400", l[l.IndexOf("draw sprite tex.bmp at 0 440") + 1]);
+    }
+
+    // J3, J4: the arrows walk the hero 0.5 a frame, over the hill, but not onto the wall chip; the status item's
+    // speed (0.1) runs its 300 frames from the frame it is taken, then the step is 0.5 again.
+    [Test]
+    public void HeroWalksAndHisBoostRunsOut()
+    {
+        var h = Hill().Select(f => At(f, "chara.x")[0]).ToArray();
+        var step = Enumerable.Range(1, h.Length - 1).Select(i => System.Math.Round(System.Math.Sqrt(System.Math.Pow(h[i][0] - h[i - 1][0], 2) + System.Math.Pow(h[i][2] - h[i - 1][2], 2)), 2)).ToList();
+        int i = step.IndexOf(0.6), j = step.LastIndexOf(0.6);
+        Assert.AreEqual(new[] { 0.5, 0.5, 299 }, new[] { step[i - 1], step[j + 1], j - i + 1 });
+        Assert.That(h.Min(p => p[0]), Is.InRange(32f, 32.6f));
+        Assert.Greater(h.Max(p => p[1]), 2f);
+    }
+
+    // J6: the enemy at x 204 spawns on the wall chip's slope (y 14) and walks down onto the flat (y 0); the first
+    // shots (boss, then the two type-0 enemies, in list order) each start within 2 of the enemy that fired it.
+    [Test]
+    public void EnemiesStandOnTheGroundAndShootFromTheirHands()
+    {
+        var f = Hill();
+        Assert.AreEqual(new[] { 14f, 0f }, new[] { At(f[0], "enemy.x")[1][1], At(f[f.Length - 1], "enemy.x")[1][1] });
+        var shot = f.First(l => At(l, "shot.x").Length > 0);
+        var e = At(shot, "enemy.x");
+        var s = At(shot, "shot.x");
+        for (int i = 0; i < 3; ++i)
+        {
+            Assert.Less(System.Math.Abs(s[i][0] - e[i][0]) + System.Math.Abs(s[i][2] - e[i][2]), 2f);
+        }
+    }
+
+    // J8: the last hit's effect waits a frame, then its alpha falls 5 a frame, in the colour of its quad.
+    [Test]
+    public void HitEffectFades()
+    {
+        var c = Hill().SelectMany(f => f).Where(l => l.StartsWith("draw quad") && !l.EndsWith("ffffffff"));
+        Assert.AreEqual(new[] { "faffffff", "f5ffffff", "f0ffffff" }, c.Take(3).Select(l => l.Split(' ').Last()));
     }
 
     // J14: the option scene takes ib on entry and stays while RET is up.

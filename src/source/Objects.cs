@@ -505,7 +505,9 @@ internal unsafe partial class Module
             *count = (*count + 1) % (*(int*)(e + 524 + i * 4) + *(int*)(e + 516 + i * 4));
         }
 
+        // the model's frames are shared by its type: placed by this enemy's matrix, the hand is its own
         sbyte *name = stackalloc sbyte[] { 72, 97, 110, 100, 0 };
+        rg((CSkinObject*)(e + 444), *(D3DXMATRIX*)(e + 12));
         ahw((COBB*)(e + 852), *tj((CSkinObject*)(e + 444), &hand, name));
         if (*(int*)(e + 1176) == *(int*)(e + 528) + 1)
         {
@@ -527,7 +529,7 @@ internal unsafe partial class Module
         *(int*)((byte*)self + 1236) = 0;
     }
 
-    // The hand's position (frame "Hand" of the model, as the last rn placed it).
+    // The hand's position (frame "Hand" of the model, as rm or the last rn placed it).
     public static unsafe D3DXVECTOR3 *ri(CEnemy *self, D3DXVECTOR3 *result)
     {
         D3DXMATRIX m;

@@ -496,7 +496,7 @@ internal unsafe partial class Module
         return (g);
     }
 
-    // A frame of the game: arrows turn the hero, space jumps, Z (read by wa) readies the orbiting swords,
+    // A frame of the game: arrows turn and walk the hero (cw), space jumps, Z (read by wa) readies the orbiting swords,
     // X throws the first ready one with a shout (afh) and C calls it back; the hero takes the first item
     // within 10 with a pose (vg); when his HP is gone he falls (vi) and the title follows.
     public static unsafe int bh(CGameScene *self)
@@ -516,6 +516,7 @@ internal unsafe partial class Module
         D3DXVECTOR3 q;
         D3DXMATRIX bill;
         int i;
+        bool go = false;
         ox(&a);
         ox(&b);
         for (i = 0; i < 4; ++i)
@@ -523,7 +524,24 @@ internal unsafe partial class Module
             if (bk(37 + i))
             {
                 *(int*)((byte*)ch + 724) = (i + 3) % 4 * 90;
+                go = true;
             }
+        }
+
+        // the boosts run out: each time counts down, and its plus goes back to 0 with it
+        if (wj(ch) > 0)
+        {
+            vq(ch, wj(ch) > 1 ? wh(ch) : 0, wj(ch) - 1);
+        }
+
+        if (wk(ch) > 0)
+        {
+            vr(ch, wk(ch) > 1 ? wi(ch) : 0, wk(ch) - 1);
+        }
+
+        if (wl(ch) > 0)
+        {
+            vs(ch, wl(ch) > 1 ? aef(ch) : 0f, wl(ch) - 1);
         }
 
         if (bk(' '))
@@ -552,6 +570,11 @@ internal unsafe partial class Module
 
         pz(st);
         nu(ch);
+        if (go)
+        {
+            cw(ch, st);
+        }
+
         nx(ch);
         ne((CObject*)ch, &p);
         tq((CObject*)ch, py(st, p));
@@ -570,12 +593,13 @@ internal unsafe partial class Module
         oc((o*)en);
         while (oe((o*)en) != null)
         {
+            xr(en, py(st, *no(en, &q)));
             si(en, false);
             for (i = 0; i < 5; ++i)
             {
                 if (xb(sw, i) && ahy(ww(sw, &a, i), xu(en, &b)))
                 {
-                    xp(en, DamageCalculation(wy(sw, i), xx(en)));
+                    xp(en, DamageCalculation(wy(sw, i) + wh(ch), xx(en)));
                     xo(en, *ov(D3DXVec3Normalize(&q, my(no(en, &q), &q, &p)), 0.5f));
                     pe(ef, (CTexture*)(g + 15664), 1, 1, 1, 1, 1, 1, *no(en, &q), 0);
                     ug(ef, 255, 5);
@@ -586,7 +610,7 @@ internal unsafe partial class Module
             {
                 if (xy(en, i) && ahy(xv(en, &a, i), ts((CObject*)ch, &b)))
                 {
-                    vp(ch, -DamageCalculation(xw(en), wf(ch)));
+                    vp(ch, -DamageCalculation(xw(en), wf(ch) + wi(ch)));
                     vf(ch);
                 }
             }
@@ -610,7 +634,7 @@ internal unsafe partial class Module
             pn(ss);
             if (ahy(uy(ss, &a), ts((CObject*)ch, &b)))
             {
-                vp(ch, -DamageCalculation(ux(ss), wf(ch)));
+                vp(ch, -DamageCalculation(ux(ss), wf(ch) + wi(ch)));
                 ph(ss);
             }
 
@@ -667,6 +691,21 @@ internal unsafe partial class Module
         }
 
         return (ye(en) ? 3 : 4);
+    }
+
+    // A step along the hero's angle (x by its sine, z by its cosine), 0.5 plus the speed boost; none that
+    // would leave the field (0..240) or end on a wall chip.
+    public static unsafe void cw(CChara *ch, CStage *st)
+    {
+        D3DXVECTOR3 p;
+        double a = tr((CObject*)ch) * Math.PI / 180;
+        float v = 0.5f + aef(ch);
+        float x = *(float*)ne((CObject*)ch, &p) + (float)Math.Sin(a) * v;
+        float z = *(float*)((byte*)&p + 8) + (float)Math.Cos(a) * v;
+        if (x >= 0f && x < 240f && z >= 0f && z < 240f && !up(st, (int)(z / 8f), (int)(x / 8f)))
+        {
+            to((CObject*)ch, *mw(&p, x, *(float*)((byte*)&p + 4), z));
+        }
     }
 
     // The camera behind the hero, turned by the stage's angle (A, S); bill turns a quad to face it.
