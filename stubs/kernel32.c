@@ -1,6 +1,6 @@
 /* Stand-in for kernel32.dll: the current directory, Sleep, integer profile strings read from an .ini
-   file, and the ANSI character checks of a UTF-8 system (no byte leads a double-byte character;
-   CharNextA steps over a whole UTF-8 character). Only what the program calls. */
+   file, and IsDBCSLeadByte on a UTF-8 system (no byte leads a double-byte character). Only what the
+   program calls. */
 #include "host.h"
 #include <unistd.h>
 
@@ -30,10 +30,3 @@ DWORD GetPrivateProfileIntA(const char *app, const char *key, int def, const cha
 }
 
 int IsDBCSLeadByte(uint8_t c) { return 0; }
-
-char *CharNextA(const char *p)
-{
-    if (*p) p++;
-    while ((*p & 0xc0) == 0x80) p++;
-    return (char *)p;
-}

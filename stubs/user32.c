@@ -109,6 +109,14 @@ int32_t DispatchMessageA(const MSG *m) { return proc(m->hwnd, m->message, m->wPa
 
 int16_t GetAsyncKeyState(int key) { return held[key & 255] ? (int16_t)0x8000 : 0; }
 
+/* on a UTF-8 system: steps over a whole character */
+char *CharNextA(const char *p)
+{
+    if (*p) p++;
+    while ((*p & 0xc0) == 0x80) p++;
+    return (char *)p;
+}
+
 int MessageBoxA(void *hwnd, const char *text, const char *caption, uint32_t type)
 {
     static const char *name[] = { "OK", "CANCEL", "", "", "", "YES", "NO" };

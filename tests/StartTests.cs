@@ -49,7 +49,7 @@ public unsafe class StartTests
 
     // A game on a stage of its own (cwd a copy of data/'s art): west of the hero's start (124, 124) a status
     // item at x 108, a hill (6) at x 64 and a wall chip at x 24..32; type-0 enemies at x 204 (beside a wall
-    // chip) and at z 204, a boss far off. Keys: to the game, west 170 frames, east 200, south 6, east 5,
+    // chip) and at z 204, a boss and a sword item (first in the item list) far off. Keys: to the game, west 170 frames, east 200, south 6, east 5,
     // ready and throw a sword (it hits the enemy at x 204), 60 more. Its frames start at the hero's draw.
     static string[][] Hill()
     {
@@ -67,12 +67,13 @@ public unsafe class StartTests
             c[15 * 30 + 3] = c[15 * 30 + 26] = 28;
             c[15 * 30 + 8] = 6;
             c[1800 + 15 * 30 + 13] = 2;
+            c[1800 + 2 * 30 + 2] = 3;
             c[900 + 15 * 30 + 25] = c[900 + 25 * 30 + 15] = 1;
             c[900 + 2 * 30 + 27] = 21;
             var b = new byte[10800];
             System.Buffer.BlockCopy(c, 0, b, 0, 10800);
             File.WriteAllBytes(d + "/stage/1.stg", b);
-            File.WriteAllText(d + "/keys.txt", "RET\nRET\nRET\nLEFT *170\nRIGHT *200\nDOWN *6\nRIGHT *5\nZ\nX\n*60\n");
+            File.WriteAllText(d + "/keys.txt", "RET\n\nRET\n\nRET\nLEFT *170\nRIGHT *200\nDOWN *6\nRIGHT *5\nZ\nX\n*60\n");
             Assert.AreEqual(0, Run(d + "/keys.txt", out hill, d));
         }
 
@@ -103,6 +104,7 @@ public unsafe class StartTests
     // J2: each scene draws at its own height (title 0, story 100, select 200, edit 300, ending 400), the
     // game draws the hero, a scene with music starts it (+), the edit's box asks (B): the walk goes
     // title, option (the title anew), stage edit, title, story, select, game, ending, title and quits.
+    // RET held for 5 frames moves from the title to the story only.
     [Test]
     public void WalkVisitsEveryScene()
     {
@@ -121,10 +123,14 @@ public unsafe class StartTests
 
         Assert.AreEqual(0, walkExit);
         Assert.AreEqual("+T+TEB+T+SPG+N+T", seq);
+        var held = Path.Combine(Path.GetTempPath(), "held.txt");
+        File.WriteAllText(held, "RET *5\n*3\n");
+        Run(held, out var lines);
+        Assert.AreEqual(new[] { "0", "100" }, lines.Where(l => l.StartsWith("draw sprite")).Select(l => l.Split(' ').Last()).Distinct());
     }
 
-    // J12: in the walk's stage edit, UP UP D deletes chip number 2 from layer 0 only; ace finds the
-    // change, the box shows the file's name without its extension, YES writes the file.
+    // J12: in the walk's stage edit, UP (held 3 frames, counted once), UP, D deletes chip number 2 from
+    // layer 0 only; ace finds the change, the box shows the file's name without its extension, YES writes the file.
     [Test]
     public void StageEditDeletesAndSaves()
     {
@@ -153,7 +159,7 @@ public unsafe class StartTests
     }
 
     // J3, J4: the arrows walk the hero 0.5 a frame, over the hill, but not onto the wall chip; the status item's
-    // speed (0.1) runs its 300 frames from the frame it is taken, then the step is 0.5 again.
+    // (second in the list) speed (0.1) runs its 300 frames from the frame it is taken, then the step is 0.5 again.
     [Test]
     public void HeroWalksAndHisBoostRunsOut()
     {

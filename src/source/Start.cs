@@ -17,6 +17,7 @@ internal unsafe partial class Module
     public static CDirectSound *ds;
     public static CApp *ap;
     public static int ks = -1;
+    public static bool[] kh = new bool[256];
     public static void *cs;
     public static sbyte *ft = bz("tex.bmp");
     public static sbyte *fw = bz("se.wav");
@@ -129,6 +130,14 @@ internal unsafe partial class Module
         return ((GetAsyncKeyState(key) & 32768) != 0);
     }
 
+    // A key that goes down: held now and not at the last look (kh), so a key held over frames counts once.
+    public static bool bl(int key)
+    {
+        bool was = kh[key];
+        kh[key] = bk(key);
+        return (kh[key] && !was);
+    }
+
     // The current scene's frame; returns the scene it asks for.
     public static unsafe int ca()
     {
@@ -145,7 +154,7 @@ internal unsafe partial class Module
         case 4:
             return (bj((CEndingScene*)cs));
         case 5:
-            return (bk('\r') ? bo() : 5);
+            return (bl('\r') ? bo() : 5);
         default:
             return (bn((CStageEditScene*)cs));
         }
@@ -265,7 +274,7 @@ internal unsafe partial class Module
     public static unsafe int bb(CTitleScene *self)
     {
         bt((CTexture*)((byte*)self + 44), 7, 0f);
-        if (bk('\r'))
+        if (bl('\r'))
         {
             tm(ap);
             return (1);
@@ -286,7 +295,7 @@ internal unsafe partial class Module
     public static unsafe int bd(CStoryScene *self)
     {
         bt((CTexture*)((byte*)self + 540), 5, 100f);
-        return (bk('\r') ? 2 : 1);
+        return (bl('\r') ? 2 : 1);
     }
 
     public static unsafe void *be()
@@ -307,7 +316,7 @@ internal unsafe partial class Module
         }
 
         bt((CTexture*)((byte*)self + 6112), 1, 200f);
-        return (bk('\r') ? 3 : 2);
+        return (bl('\r') ? 3 : 2);
     }
 
     public static unsafe void *bi()
@@ -325,7 +334,7 @@ internal unsafe partial class Module
         su(self);
         ajd((CTexture*)((byte*)self + 4), 0f, 480 - *(int*)((byte*)self + 136));
         ajd((CTexture*)((byte*)self + 92), *(int*)((byte*)self + 140) * 16, 400f);
-        return (bk('\r') ? 0 : 4);
+        return (bl('\r') ? 0 : 4);
     }
 
     // Stage edit: the path at +28124, its name at +28384, the chip number to delete at +28644,
@@ -366,12 +375,12 @@ internal unsafe partial class Module
     {
         byte *s = (byte*)self;
         _iobuf *f;
-        if (bk('L'))
+        if (bl('L'))
         {
             *(int*)(s + 6520) = (*(int*)(s + 6520) + 1) % 3;
         }
 
-        *(int*)(s + 28644) += (bk(38) ? 1 : 0) - (bk(40) ? 1 : 0);
+        *(int*)(s + 28644) += (bl(38) ? 1 : 0) - (bl(40) ? 1 : 0);
         if (bk('D'))
         {
             ach(self, *(int*)(s + 6520), *(int*)(s + 28644));
@@ -382,7 +391,7 @@ internal unsafe partial class Module
         bt((CTexture*)(s + 29160), 2, 300f);
         bt((CTexture*)(s + 29248 + *(int*)(s + 6520) * 1320), 30, 300f);
         ajk(abk(gr), (sbyte*)(s + 28384), 0, 0);
-        if (!bk('\r'))
+        if (!bl('\r'))
         {
             return (6);
         }
@@ -390,8 +399,11 @@ internal unsafe partial class Module
         if (ace(self) && MessageBoxA(hw, fq, (sbyte*)(s + 28384), 4u) == 6)
         {
             f = fopen((sbyte*)(s + 28124), fb);
-            fwrite(s + 6524, 4u, 2700u, f);
-            fclose(f);
+            if (f != null)
+            {
+                fwrite(s + 6524, 4u, 2700u, f);
+                fclose(f);
+            }
         }
 
         return (bo());
@@ -497,7 +509,7 @@ internal unsafe partial class Module
     }
 
     // A frame of the game: arrows turn and walk the hero (cw), space jumps, Z (read by wa) readies the orbiting swords,
-    // X throws the first ready one with a shout (afh) and C calls it back; the hero takes the first item
+    // X throws the first ready one with a shout (afh) and C calls it back; the hero takes each item
     // within 10 with a pose (vg); when his HP is gone he falls (vi) and the title follows.
     public static unsafe int bh(CGameScene *self)
     {
@@ -654,7 +666,7 @@ internal unsafe partial class Module
         }
 
         aam((s*)it);
-        if (aao((s*)it) != null)
+        while (aao((s*)it) != null)
         {
             yv(it, bill);
             if (D3DXVec3Length(my(zf(it, &q), &q, &p)) < 10f)
@@ -674,6 +686,10 @@ internal unsafe partial class Module
                 yx(it);
                 vg(ch);
                 ack(ap);
+            }
+            else
+            {
+                *(CItem**)((byte*)it + 8) = *(CItem**)((byte*)aao((s*)it) + 572);
             }
         }
 

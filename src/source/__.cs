@@ -141,7 +141,7 @@ internal unsafe partial class Module
     [System.Runtime.InteropServices.DllImport("KERNEL32", SetLastError = true)]
     public static extern unsafe int IsDBCSLeadByte(byte TestChar);
 
-    [System.Runtime.InteropServices.DllImport("KERNEL32", SetLastError = true)]
+    [System.Runtime.InteropServices.DllImport("user32.dll", SetLastError = true)]
     public static extern unsafe sbyte *CharNextA(sbyte *lpsz);
 
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
