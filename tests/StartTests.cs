@@ -49,8 +49,9 @@ public unsafe class StartTests
 
     // A game on a stage of its own (cwd a copy of data/'s art): west of the hero's start (124, 124) a status
     // item at x 108, a hill (6) at x 64 and a wall chip at x 24..32; type-0 enemies at x 204 (beside a wall
-    // chip) and at z 204, a boss and a sword item (first in the item list) far off. Keys: to the game, west 170 frames, east 200, south 6, east 5,
-    // ready and throw a sword (it hits the enemy at x 204), 60 more. Its frames start at the hero's draw.
+    // chip) and at z 204, a boss and a sword item (first in the item list) far off. Keys: to the game, west
+    // 170 frames, east 200, south 6, east 5, ready and throw a sword (it hits the enemy at x 204), 60 more.
+    // Its frames start at the hero's draw.
     static string[][] Hill()
     {
         if (hill == null)
