@@ -10,7 +10,7 @@ all: build/libhost.so build/Program.exe
 build/libhost.so: $(wildcard stubs/*.c stubs/*.h)
 	mkdir -p build && $(CC) -shared -fPIC -O1 -Wall -o $@ stubs/*.c -lm
 
-build/Program.exe: $(wildcard src/*.csproj src/App.config src/source/*.cs)
+build/Program.exe: $(wildcard src/*.csproj src/App.config src/*.cs)
 	dotnet build src -nologo -v q -clp:NoSummary
 
 build/Tests.dll: build/Program.exe $(wildcard tests/*.cs tests/*.csproj)
