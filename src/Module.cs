@@ -408,15 +408,15 @@ internal unsafe partial class Module
 
     public static unsafe bool nm(CEnemys *self, int Num)
     {
-        oc((o*)self);
-        while (oe((o*)self) != null)
+        oc((EnemyList*)self);
+        while (oe((EnemyList*)self) != null)
         {
             if (Num == nl(*(CEnemy**)((byte*)self + 8)))
             {
                 return (true);
             }
 
-            od((o*)self);
+            od((EnemyList*)self);
         }
 
         return (false);
@@ -532,12 +532,12 @@ internal unsafe partial class Module
         *(int*)((byte*)self + 820) = 30;
     }
 
-    public static unsafe void oc(o *self)
+    public static unsafe void oc(EnemyList *self)
     {
         *(CEnemy**)((byte*)self + 8) = *(CEnemy**)self;
     }
 
-    public static unsafe CEnemy *oe(o *self)
+    public static unsafe CEnemy *oe(EnemyList *self)
     {
         return (*(CEnemy**)((byte*)self + 8));
     }
@@ -681,7 +681,7 @@ internal unsafe partial class Module
 
     public static unsafe void pe(CEfects *self, CTexture *Tex, int MaxW, int MaxH, int W, int H, int WAni, int HAni, D3DXVECTOR3 Pos, int Type)
     {
-        pr((m*)self);
+        pr((EfectList*)self);
         oj(*(CEfect**)((byte*)self + 8), Tex, MaxW, MaxH, W, H, WAni, HAni, Pos, Type, true);
     }
 
@@ -724,21 +724,21 @@ internal unsafe partial class Module
 
     public static unsafe void pl(CShots *self, int Type, D3DXVECTOR3 Pos, D3DXVECTOR3 EndPos, int ShotType, int Atk, float Size)
     {
-        ps((n*)self);
+        ps((ShotList*)self);
         pi(*(CShot**)((byte*)self + 8), (CXFile*)((byte*)self + 16), Atk, RAND(10, 13) / 10f, Pos, EndPos, ShotType);
     }
 
     public static unsafe void pm(CShots *self, CStage *stage)
     {
-        po((n*)self);
-        while (pq((n*)self) != null)
+        po((ShotList*)self);
+        while (pq((ShotList*)self) != null)
         {
             if (pk(*(CShot**)((byte*)self + 8), stage))
             {
                 ph(self);
             }
 
-            pp((n*)self);
+            pp((ShotList*)self);
         }
     }
 
@@ -747,12 +747,12 @@ internal unsafe partial class Module
         pj(*(CShot**)((byte*)self + 8));
     }
 
-    public static unsafe void po(n *self)
+    public static unsafe void po(ShotList *self)
     {
         *(CShot**)((byte*)self + 8) = *(CShot**)self;
     }
 
-    public static unsafe CShot *pq(n *self)
+    public static unsafe CShot *pq(ShotList *self)
     {
         return (*(CShot**)((byte*)self + 8));
     }
@@ -998,7 +998,7 @@ internal unsafe partial class Module
 
     public static unsafe void sg(CEnemys *self, int EnemyType, int Number, D3DXVECTOR3 Pos)
     {
-        sk((o*)self);
+        sk((EnemyList*)self);
         rl(*(CEnemy**)((byte*)self + 8), (CSkinXFile*)((byte*)self + 12 + EnemyType * 28), EnemyType, Number, Pos);
         sc(*(CEnemy**)((byte*)self + 8), *(CChara**)((byte*)self + 860));
         sd(*(CEnemy**)((byte*)self + 8), *(CShots**)((byte*)self + 852));
@@ -1007,11 +1007,11 @@ internal unsafe partial class Module
 
     public static unsafe void sh(CEnemys *self, bool bPause)
     {
-        oc((o*)self);
-        while (oe((o*)self) != null)
+        oc((EnemyList*)self);
+        while (oe((EnemyList*)self) != null)
         {
             rm(*(CEnemy**)((byte*)self + 8), bPause);
-            od((o*)self);
+            od((EnemyList*)self);
         }
     }
 
@@ -1022,10 +1022,10 @@ internal unsafe partial class Module
 
     public static unsafe void sj(CEnemys *self)
     {
-        oc((o*)self);
-        while (oe((o*)self) != null)
+        oc((EnemyList*)self);
+        while (oe((EnemyList*)self) != null)
         {
-            od((o*)self);
+            od((EnemyList*)self);
         }
 
         int i;
@@ -1034,7 +1034,7 @@ internal unsafe partial class Module
             rx((CSkinXFile*)((byte*)self + 12 + i * 28));
         }
 
-        sl((o*)self);
+        sl((EnemyList*)self);
     }
 
     public static unsafe void *sm(CEnemy *self, uint flags)
@@ -1175,7 +1175,7 @@ internal unsafe partial class Module
 
     public static unsafe void ua(CEfects *self, CTexture *Tex, int MaxW, int MaxH, int W1, int H1, int W2, int H2, D3DXVECTOR3 Pos, int Type)
     {
-        pr((m*)self);
+        pr((EfectList*)self);
         ok(*(CEfect**)((byte*)self + 8), Tex, MaxW, MaxH, W1, H1, W2, H2, Pos, Type, true);
     }
 
@@ -1186,7 +1186,7 @@ internal unsafe partial class Module
 
     public static unsafe void ud(CEfects *self)
     {
-        aar((m*)self);
+        aar((EfectList*)self);
     }
 
     public static unsafe void ue(CEfects *self, D3DXMATRIX Mat)
@@ -1293,14 +1293,14 @@ internal unsafe partial class Module
         ajg((CXFile*)((byte*)self + 16));
         ajb((CTexture*)((byte*)self + 56));
         ajb((CTexture*)((byte*)self + 100));
-        po((n*)self);
-        while (pq((n*)self) != null)
+        po((ShotList*)self);
+        while (pq((ShotList*)self) != null)
         {
             ur(*(CShot**)((byte*)self + 8));
-            pp((n*)self);
+            pp((ShotList*)self);
         }
 
-        aas((n*)self);
+        aas((ShotList*)self);
     }
 
     public static unsafe void uw(CShots *self, CEfects *ef)
@@ -1811,7 +1811,7 @@ internal unsafe partial class Module
 
     public static unsafe void xq(CEnemys *self)
     {
-        aau((o*)self, *(CEnemy**)((byte*)self + 8));
+        aau((EnemyList*)self, *(CEnemy**)((byte*)self + 8));
     }
 
     public static unsafe void xr(CEnemys *self, float Height)
@@ -1901,15 +1901,15 @@ internal unsafe partial class Module
 
     public static unsafe bool ye(CEnemys *self)
     {
-        oc((o*)self);
-        while (oe((o*)self) != null)
+        oc((EnemyList*)self);
+        while (oe((EnemyList*)self) != null)
         {
             if (xf(*(CEnemy**)((byte*)self + 8)) >= 20)
             {
                 return (true);
             }
 
-            od((o*)self);
+            od((EnemyList*)self);
         }
 
         return (false);
@@ -1922,17 +1922,17 @@ internal unsafe partial class Module
 
     public static unsafe void yg(CThings *self, D3DXVECTOR3 Pos)
     {
-        aav((q*)self);
+        aav((ThingList*)self);
         qb(*(CThing**)((byte*)self + 8), Pos);
     }
 
     public static unsafe void yh(CThings *self, D3DXMATRIX Bill)
     {
-        aai((q*)self);
-        while (aak((q*)self) != null)
+        aai((ThingList*)self);
+        while (aak((ThingList*)self) != null)
         {
             qc(*(CThing**)((byte*)self + 8), Bill);
-            aaj((q*)self);
+            aaj((ThingList*)self);
         }
     }
 
@@ -1943,7 +1943,7 @@ internal unsafe partial class Module
 
     public static unsafe void yj(CThings *self)
     {
-        aaw((q*)self);
+        aaw((ThingList*)self);
     }
 
     public static unsafe D3DXVECTOR3 *yk(CThings *self, D3DXVECTOR3 *result)
@@ -1955,11 +1955,11 @@ internal unsafe partial class Module
     public static unsafe int yl(CThings *self)
     {
         int ret = 0;
-        aai((q*)self);
-        while (aak((q*)self) != null)
+        aai((ThingList*)self);
+        while (aak((ThingList*)self) != null)
         {
             ret += 1;
-            aaj((q*)self);
+            aaj((ThingList*)self);
         }
 
         return (ret);
@@ -1997,14 +1997,14 @@ internal unsafe partial class Module
 
     public static unsafe void yu(CItems *self, CTexture *Tex, D3DXVECTOR3 Pos, int Hp, int Atk, int Def, float Spd, int Time, int Num)
     {
-        aax((s*)self);
+        aax((ItemList*)self);
         oq(*(CItem**)((byte*)self + 8), Tex, Pos, Num);
         ot(*(CItem**)((byte*)self + 8), Hp, Atk, Def, Spd, Time);
     }
 
     public static unsafe void yu(CItems *self, CXFile *cx, D3DXVECTOR3 Pos, int Atk, int Num)
     {
-        aax((s*)self);
+        aax((ItemList*)self);
         oq(*(CItem**)((byte*)self + 8), cx, Pos, Num);
         ot(*(CItem**)((byte*)self + 8), 0, Atk, 0, 0f, 0);
     }
@@ -2016,12 +2016,12 @@ internal unsafe partial class Module
 
     public static unsafe void yw(CItems *self)
     {
-        aaz((s*)self);
+        aaz((ItemList*)self);
     }
 
     public static unsafe void yx(CItems *self)
     {
-        aay((s*)self, *(CItem**)((byte*)self + 8));
+        aay((ItemList*)self, *(CItem**)((byte*)self + 8));
     }
 
     public static unsafe int yy(CItems *self)
@@ -2067,12 +2067,12 @@ internal unsafe partial class Module
 
     public static unsafe void zm(CItems *self)
     {
-        aal((s*)self);
+        aal((ItemList*)self);
     }
 
     public static unsafe void zn(CThings *self)
     {
-        aah((q*)self);
+        aah((ThingList*)self);
     }
 
     public static unsafe void *zq(CGameScene *self, uint flags)
@@ -2113,67 +2113,67 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void aaa(l *self)
+    public static unsafe void aaa(PointSpriteList *self)
     {
         aap(self);
     }
 
-    public static unsafe void aab(m *self)
+    public static unsafe void aab(EfectList *self)
     {
         aar(self);
     }
 
-    public static unsafe void aac(m *self)
+    public static unsafe void aac(EfectList *self)
     {
         *(CEfect**)((byte*)self + 8) = *(CEfect**)self;
     }
 
-    public static unsafe CEfect *aae(m *self)
+    public static unsafe CEfect *aae(EfectList *self)
     {
         return (*(CEfect**)((byte*)self + 8));
     }
 
-    public static unsafe void aaf(n *self)
+    public static unsafe void aaf(ShotList *self)
     {
         aas(self);
     }
 
-    public static unsafe void aag(o *self)
+    public static unsafe void aag(EnemyList *self)
     {
         sl(self);
     }
 
-    public static unsafe void aah(q *self)
+    public static unsafe void aah(ThingList *self)
     {
         aaw(self);
     }
 
-    public static unsafe void aai(q *self)
+    public static unsafe void aai(ThingList *self)
     {
         *(CThing**)((byte*)self + 8) = *(CThing**)self;
     }
 
-    public static unsafe CThing *aak(q *self)
+    public static unsafe CThing *aak(ThingList *self)
     {
         return (*(CThing**)((byte*)self + 8));
     }
 
-    public static unsafe void aal(s *self)
+    public static unsafe void aal(ItemList *self)
     {
         aaz(self);
     }
 
-    public static unsafe void aam(s *self)
+    public static unsafe void aam(ItemList *self)
     {
         *(CItem**)((byte*)self + 8) = *(CItem**)self;
     }
 
-    public static unsafe CItem *aao(s *self)
+    public static unsafe CItem *aao(ItemList *self)
     {
         return (*(CItem**)((byte*)self + 8));
     }
 
-    public static unsafe int aat(n *self)
+    public static unsafe int aat(ShotList *self)
     {
         int ret = 0;
         CShot *lpcTemp = *(CShot**)self;
@@ -2421,25 +2421,25 @@ internal unsafe partial class Module
 
     public static unsafe CEfects *acr(CEfects *self)
     {
-        adg((m*)self);
+        adg((EfectList*)self);
         return (self);
     }
 
     public static unsafe CItems *acs(CItems *self)
     {
-        adk((s*)self);
+        adk((ItemList*)self);
         return (self);
     }
 
     public static unsafe CPointSprites *act(CPointSprites *self)
     {
-        adf((l*)self);
+        adf((PointSpriteList*)self);
         return (self);
     }
 
     public static unsafe CThings *acu(CThings *self)
     {
-        adj((q*)self);
+        adj((ThingList*)self);
         return (self);
     }
 
@@ -2466,7 +2466,7 @@ internal unsafe partial class Module
         agx((CSound*)((byte*)self + 17000));
     }
 
-    public static unsafe l *adf(l *self)
+    public static unsafe PointSpriteList *adf(PointSpriteList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2474,7 +2474,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe m *adg(m *self)
+    public static unsafe EfectList *adg(EfectList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2482,7 +2482,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe n *adh(n *self)
+    public static unsafe ShotList *adh(ShotList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2490,7 +2490,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe o *adi(o *self)
+    public static unsafe EnemyList *adi(EnemyList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2498,7 +2498,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe q *adj(q *self)
+    public static unsafe ThingList *adj(ThingList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2506,7 +2506,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe s *adk(s *self)
+    public static unsafe ItemList *adk(ItemList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -3047,47 +3047,47 @@ internal unsafe partial class Module
 
     public static unsafe void aie(CPointSprites *self, CTexture *lpTex, D3DXVECTOR3 Position, D3DXVECTOR3 EndPos, float Size, float Speed)
     {
-        ail((l*)self);
+        ail((PointSpriteList*)self);
         aib(*(CPointSprite**)((byte*)self + 8), lpTex, Position, EndPos, Size, Speed);
     }
 
     public static unsafe void aif(CPointSprites *self)
     {
-        aii((l*)self);
-        while (aik((l*)self) != null)
+        aii((PointSpriteList*)self);
+        while (aik((PointSpriteList*)self) != null)
         {
             aic(*(CPointSprite**)((byte*)self + 8));
-            aij((l*)self);
+            aij((PointSpriteList*)self);
         }
     }
 
     public static unsafe void aig(CPointSprites *self)
     {
-        aii((l*)self);
-        while (aik((l*)self) != null)
+        aii((PointSpriteList*)self);
+        while (aik((PointSpriteList*)self) != null)
         {
             if (aid(*(CPointSprite**)((byte*)self + 8)))
             {
-                aim((l*)self, *(CPointSprite**)((byte*)self + 8));
+                aim((PointSpriteList*)self, *(CPointSprite**)((byte*)self + 8));
             }
             else
             {
-                aij((l*)self);
+                aij((PointSpriteList*)self);
             }
         }
     }
 
     public static unsafe void aih(CPointSprites *self)
     {
-        aap((l*)self);
+        aap((PointSpriteList*)self);
     }
 
-    public static unsafe void aii(l *self)
+    public static unsafe void aii(PointSpriteList *self)
     {
         *(CPointSprite**)((byte*)self + 8) = *(CPointSprite**)self;
     }
 
-    public static unsafe CPointSprite *aik(l *self)
+    public static unsafe CPointSprite *aik(PointSpriteList *self)
     {
         return (*(CPointSprite**)((byte*)self + 8));
     }

@@ -66,60 +66,60 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void od(o *self)
+    public static unsafe void od(EnemyList *self)
     {
         *(CEnemy**)((byte*)self + 8) = *(CEnemy**)((byte*)*(CEnemy**)((byte*)self + 8) + 1240);
     }
 
-    public static unsafe void pp(n *self)
+    public static unsafe void pp(ShotList *self)
     {
         CShot *cur = *(CShot**)((byte*)self + 8);
         // null when ph removed the head: the next node is then the head
         *(CShot**)((byte*)self + 8) = cur == null ? *(CShot**)self : *(CShot**)((byte*)cur + 560);
     }
 
-    public static unsafe void aaj(q *self)
+    public static unsafe void aaj(ThingList *self)
     {
         *(CThing**)((byte*)self + 8) = *(CThing**)((byte*)*(CThing**)((byte*)self + 8) + 436);
     }
 
-    public static unsafe void aij(l *self)
+    public static unsafe void aij(PointSpriteList *self)
     {
         *(CPointSprite**)((byte*)self + 8) = *(CPointSprite**)((byte*)*(CPointSprite**)((byte*)self + 8) + 124);
     }
 
-    public static unsafe void ail(l *self)
+    public static unsafe void ail(PointSpriteList *self)
     {
         aia((CPointSprite*)aad(self, 128u, 124));
     }
 
-    public static unsafe void pr(m *self)
+    public static unsafe void pr(EfectList *self)
     {
         ow((CMatrix*)aad(self, 236u, 232));
     }
 
-    public static unsafe void ps(n *self)
+    public static unsafe void ps(ShotList *self)
     {
         ow((CMatrix*)aad(self, 564u, 560));
     }
 
-    public static unsafe void sk(o *self)
+    public static unsafe void sk(EnemyList *self)
     {
         ow((CMatrix*)aad(self, 1244u, 1240));
     }
 
-    public static unsafe void aav(q *self)
+    public static unsafe void aav(ThingList *self)
     {
         ow((CMatrix*)aad(self, 440u, 436));
     }
 
-    public static unsafe void aax(s *self)
+    public static unsafe void aax(ItemList *self)
     {
         ow((CMatrix*)aad(self, 576u, 572));
     }
 
     // aim, aau, aay: the node after the removed one becomes current (a loop steps only when it keeps a node).
-    public static unsafe void aim(l *self, CPointSprite *node)
+    public static unsafe void aim(PointSpriteList *self, CPointSprite *node)
     {
         CPointSprite *next = *(CPointSprite**)((byte*)node + 124);
         aaq(self, node, 124);
@@ -127,7 +127,7 @@ internal unsafe partial class Module
         *(CPointSprite**)((byte*)self + 8) = next;
     }
 
-    public static unsafe void aau(o *self, CEnemy *node)
+    public static unsafe void aau(EnemyList *self, CEnemy *node)
     {
         CEnemy *next = *(CEnemy**)((byte*)node + 1240);
         aaq(self, node, 1240);
@@ -135,7 +135,7 @@ internal unsafe partial class Module
         *(CEnemy**)((byte*)self + 8) = next;
     }
 
-    public static unsafe void aay(s *self, CItem *node)
+    public static unsafe void aay(ItemList *self, CItem *node)
     {
         CItem *next = *(CItem**)((byte*)node + 572);
         aaq(self, node, 572);
@@ -151,37 +151,37 @@ internal unsafe partial class Module
         pu(node, 1u);
     }
 
-    public static unsafe void aap(l *self)
+    public static unsafe void aap(PointSpriteList *self)
     {
         aan(self, 124, (delegate*<void*, uint, void*>)(delegate*<CPointSprite*, uint, void*>)&ain);
         adf(self);
     }
 
-    public static unsafe void aar(m *self)
+    public static unsafe void aar(EfectList *self)
     {
         aan(self, 232, (delegate*<void*, uint, void*>)(delegate*<CEfect*, uint, void*>)&on);
         adg(self);
     }
 
-    public static unsafe void aas(n *self)
+    public static unsafe void aas(ShotList *self)
     {
         aan(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&pu);
         adh(self);
     }
 
-    public static unsafe void sl(o *self)
+    public static unsafe void sl(EnemyList *self)
     {
         aan(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&sm);
         adi(self);
     }
 
-    public static unsafe void aaw(q *self)
+    public static unsafe void aaw(ThingList *self)
     {
         aan(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&abb);
         adj(self);
     }
 
-    public static unsafe void aaz(s *self)
+    public static unsafe void aaz(ItemList *self)
     {
         aan(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&abc);
         adk(self);

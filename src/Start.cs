@@ -458,7 +458,7 @@ internal unsafe partial class Module
             wt(sw, i, (CXFile*)(g + 16236), (CTexture*)((byte*)sw + 8288));
         }
 
-        adi((o*)en);
+        adi((EnemyList*)en);
         for (i = 0; i < 30; ++i)
         {
             acj((CSkinXFile*)((byte*)en + 12 + i * 28));
@@ -468,7 +468,7 @@ internal unsafe partial class Module
         xs(en, ch);
         xt(en, ss);
         *(CEfects**)((byte*)en + 856) = ef;
-        adh((n*)ss);
+        adh((ShotList*)ss);
         uw(ss, ef);
         br((CXFile*)((byte*)ss + 16), 1, fh);
         bp((CTexture*)((byte*)ss + 56), 2);
@@ -493,7 +493,7 @@ internal unsafe partial class Module
             if (chip[1800 + i] == 1)
             {
                 yg(th, p);
-                *(CTexture**)((byte*)aak((q*)th) + 432) = (CTexture*)(g + 16676);
+                *(CTexture**)((byte*)aak((ThingList*)th) + 432) = (CTexture*)(g + 16676);
             }
             else if (chip[1800 + i] == 2)
             {
@@ -602,8 +602,8 @@ internal unsafe partial class Module
 
         cv(st, &p, &bill);
         sh(en, false);
-        oc((o*)en);
-        while (oe((o*)en) != null)
+        oc((EnemyList*)en);
+        while (oe((EnemyList*)en) != null)
         {
             xr(en, py(st, *no(en, &q)));
             si(en, false);
@@ -635,13 +635,13 @@ internal unsafe partial class Module
             }
             else
             {
-                od((o*)en);
+                od((EnemyList*)en);
             }
         }
 
         pm(ss, st);
-        po((n*)ss);
-        while (pq((n*)ss) != null)
+        po((ShotList*)ss);
+        while (pq((ShotList*)ss) != null)
         {
             pn(ss);
             if (ahy(uy(ss, &a), ts((CObject*)ch, &b)))
@@ -650,23 +650,23 @@ internal unsafe partial class Module
                 ph(ss);
             }
 
-            pp((n*)ss);
+            pp((ShotList*)ss);
         }
 
         aig(ps);
         aif(ps);
-        if (aae((m*)ef) != null)
+        if (aae((EfectList*)ef) != null)
         {
-            if (om(aae((m*)ef)))
+            if (om(aae((EfectList*)ef)))
             {
-                op(aae((m*)ef));
+                op(aae((EfectList*)ef));
             }
 
             ub(ef);
         }
 
-        aam((s*)it);
-        while (aao((s*)it) != null)
+        aam((ItemList*)it);
+        while (aao((ItemList*)it) != null)
         {
             yv(it, bill);
             if (D3DXVec3Length(my(zf(it, &q), &q, &p)) < 10f)
@@ -689,7 +689,7 @@ internal unsafe partial class Module
             }
             else
             {
-                *(CItem**)((byte*)it + 8) = *(CItem**)((byte*)aao((s*)it) + 572);
+                *(CItem**)((byte*)it + 8) = *(CItem**)((byte*)aao((ItemList*)it) + 572);
             }
         }
 

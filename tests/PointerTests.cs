@@ -9,7 +9,7 @@ public unsafe class PointerTests
     public void ListRunsWith4BytePointers()
     {
         Assert.AreEqual(4, sizeof(void*));
-        var list = (n*)Module.@new(12);
+        var list = (ShotList*)Module.@new(12);
         Module.adh(list);
         Module.ps(list);
         Module.ps(list);
