@@ -11,52 +11,52 @@ internal unsafe partial class Module
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate int WNDPROC(HWND__ *hWnd, uint Msg, uint wParam, int lParam);
 
-    public static WNDPROC pw;
-    public static HWND__ *hw;
-    public static CDirectGraphics *gr;
-    public static CDirectSound *ds;
-    public static CApp *ap;
-    public static int ks = -1;
-    public static bool[] kh = new bool[256];
-    public static void *cs;
-    public static sbyte *ft = bz("tex.bmp");
-    public static sbyte *fw = bz("se.wav");
-    public static sbyte *fs = bz("stage/1.stg");
-    public static sbyte *fc = bz("model/chara.x");
-    public static sbyte *fe = bz("model/enemy.x");
-    public static sbyte *fx = bz("model/sword.x");
-    public static sbyte *fh = bz("model/shot.x");
-    public static sbyte *fg = bz("model/stage.x");
-    public static sbyte *fi = bz("model/item.x");
-    public static sbyte *fr = bz("rb");
-    public static sbyte *fb = bz("wb");
-    public static sbyte *fq = bz("Save the stage?");
+    public static WNDPROC windowProcDelegate;
+    public static HWND__ *window;
+    public static CDirectGraphics *graphics;
+    public static CDirectSound *directSound;
+    public static CApp *app;
+    public static int sceneNumber = -1;
+    public static bool[] lastHeld = new bool[256];
+    public static void *scene;
+    public static sbyte *texFile = AnsiString("tex.bmp");
+    public static sbyte *soundFile = AnsiString("se.wav");
+    public static sbyte *stageFile = AnsiString("stage/1.stg");
+    public static sbyte *charaModel = AnsiString("model/chara.x");
+    public static sbyte *enemyModel = AnsiString("model/enemy.x");
+    public static sbyte *swordModel = AnsiString("model/sword.x");
+    public static sbyte *shotModel = AnsiString("model/shot.x");
+    public static sbyte *stageModel = AnsiString("model/stage.x");
+    public static sbyte *itemModel = AnsiString("model/item.x");
+    public static sbyte *readBinary = AnsiString("rb");
+    public static sbyte *writeBinary = AnsiString("wb");
+    public static sbyte *saveQuestion = AnsiString("Save the stage?");
 
     public static int Main()
     {
         byte *wc = stackalloc byte[48];
         byte *msg = stackalloc byte[28];
-        sbyte *name = bz("Program");
+        sbyte *name = AnsiString("Program");
         uint t;
         int k;
-        pw = bx;
+        windowProcDelegate = WindowProc;
         *(int*)wc = 48;
-        *(void**)(wc + 8) = (void*)Marshal.GetFunctionPointerForDelegate(pw);
+        *(void**)(wc + 8) = (void*)Marshal.GetFunctionPointerForDelegate(windowProcDelegate);
         *(void**)(wc + 32) = GetStockObject(4);
         *(sbyte**)(wc + 40) = name;
         RegisterClassExA((tagWNDCLASSEXA*)wc);
-        hw = CreateWindowExA(0u, name, name, 0xCF0000u, 0, 0, 640, 480, null, null, null, null);
-        ShowWindow(hw, 1);
-        UpdateWindow(hw);
-        gr = qd((CDirectGraphics*)@new(208u));
-        qj(gr, hw);
-        ds = qf((CDirectSound*)@new(12u));
-        ags(ds, hw);
-        ap = qn((CApp*)@new(556u));
-        bq((CSound*)ap, 4);
-        ib = (int)GetPrivateProfileIntA(bz("option"), bz("level"), 0, bz("./option.ini"));
+        window = CreateWindowExA(0u, name, name, 0xCF0000u, 0, 0, 640, 480, null, null, null, null);
+        ShowWindow(window, 1);
+        UpdateWindow(window);
+        graphics = qd((CDirectGraphics*)@new(208u));
+        qj(graphics, window);
+        directSound = qf((CDirectSound*)@new(12u));
+        ags(directSound, window);
+        app = qn((CApp*)@new(556u));
+        LoadSounds((CSound*)app, 4);
+        ib = (int)GetPrivateProfileIntA(AnsiString("option"), AnsiString("level"), 0, AnsiString("./option.ini"));
         timeBeginPeriod(1u);
-        cb(0);
+        ChangeScene(0);
         t = timeGetTime();
         while (true)
         {
@@ -79,29 +79,29 @@ internal unsafe partial class Module
             }
 
             t = timeGetTime();
-            qk(gr);
-            k = ca();
-            ql(gr);
-            if (k != ks)
+            qk(graphics);
+            k = SceneFrame();
+            ql(graphics);
+            if (k != sceneNumber)
             {
-                cb(k);
+                ChangeScene(k);
             }
         }
 
-        cb(-1);
-        qy(ap);
-        qg(ds);
-        qm(gr);
-        delete(ap);
-        delete(ds);
-        delete(gr);
+        ChangeScene(-1);
+        qy(app);
+        qg(directSound);
+        qm(graphics);
+        delete(app);
+        delete(directSound);
+        delete(graphics);
         return (0);
     }
 
     // Back to the title, with the app's cancel sound.
-    public static unsafe int bo()
+    public static unsafe int BackToTitle()
     {
-        tn(ap);
+        tn(app);
         return (0);
     }
 
@@ -109,7 +109,7 @@ internal unsafe partial class Module
     public static extern void PostQuitMessage(int p0);
 
     // WM_DESTROY ends the loop with WM_QUIT; the rest (WM_CLOSE destroys the window) goes to DefWindowProcA.
-    public static unsafe int bx(HWND__ *hWnd, uint Msg, uint wParam, int lParam)
+    public static unsafe int WindowProc(HWND__ *hWnd, uint Msg, uint wParam, int lParam)
     {
         if (Msg == 2u)
         {
@@ -120,141 +120,141 @@ internal unsafe partial class Module
         return (DefWindowProcA(hWnd, Msg, wParam, lParam));
     }
 
-    public static unsafe sbyte *bz(string s)
+    public static unsafe sbyte *AnsiString(string s)
     {
         return ((sbyte*)Marshal.StringToHGlobalAnsi(s));
     }
 
-    public static bool bk(int key)
+    public static bool KeyHeld(int key)
     {
         return ((GetAsyncKeyState(key) & 32768) != 0);
     }
 
-    // A key that goes down: held now and not at the last look (kh), so a key held over frames counts once.
-    public static bool bl(int key)
+    // A key that goes down: held now and not at the last look (lastHeld), so a key held over frames counts once.
+    public static bool KeyDown(int key)
     {
-        bool was = kh[key];
-        kh[key] = bk(key);
-        return (kh[key] && !was);
+        bool was = lastHeld[key];
+        lastHeld[key] = KeyHeld(key);
+        return (lastHeld[key] && !was);
     }
 
     // The current scene's frame; returns the scene it asks for.
-    public static unsafe int ca()
+    public static unsafe int SceneFrame()
     {
-        switch (ks)
+        switch (sceneNumber)
         {
         case 0:
-            return (bb((CTitleScene*)cs));
+            return (TitleFrame((CTitleScene*)scene));
         case 1:
-            return (bd((CStoryScene*)cs));
+            return (StoryFrame((CStoryScene*)scene));
         case 2:
-            return (bf((CStageSelectScene*)cs));
+            return (StageSelectFrame((CStageSelectScene*)scene));
         case 3:
-            return (bh((CGameScene*)cs));
+            return (GameFrame((CGameScene*)scene));
         case 4:
-            return (bj((CEndingScene*)cs));
+            return (EndingFrame((CEndingScene*)scene));
         case 5:
-            return (bl('\r') ? bo() : 5);
+            return (KeyDown('\r') ? BackToTitle() : 5);
         default:
-            return (bn((CStageEditScene*)cs));
+            return (StageEditFrame((CStageEditScene*)scene));
         }
     }
 
     // Ends the current scene through its deleting destructor and starts scene k (none when k < 0).
-    public static unsafe void cb(int k)
+    public static unsafe void ChangeScene(int k)
     {
-        switch (ks)
+        switch (sceneNumber)
         {
         case 0:
-            adz((CTitleScene*)cs, 1u);
+            adz((CTitleScene*)scene, 1u);
             break;
         case 1:
-            adp((CStoryScene*)cs, 1u);
+            adp((CStoryScene*)scene, 1u);
             break;
         case 2:
-            acz((CStageSelectScene*)cs, 1u);
+            acz((CStageSelectScene*)scene, 1u);
             break;
         case 3:
-            aih((CPointSprites*)((byte*)cs + 16636));
-            zq((CGameScene*)cs, 1u);
+            aih((CPointSprites*)((byte*)scene + 16636));
+            zq((CGameScene*)scene, 1u);
             break;
         case 4:
-            st((CEndingScene*)cs, 1u);
+            st((CEndingScene*)scene, 1u);
             break;
         case 5:
-            abi((COptionScene*)cs, 1u);
+            abi((COptionScene*)scene, 1u);
             break;
         case 6:
-            abt((CStageEditScene*)cs, 1u);
+            abt((CStageEditScene*)scene, 1u);
             break;
         }
 
         switch (k)
         {
         case 0:
-            cs = ba();
+            scene = NewTitleScene();
             break;
         case 1:
-            cs = bc();
+            scene = NewStoryScene();
             break;
         case 2:
-            cs = be();
+            scene = NewStageSelectScene();
             break;
         case 3:
-            cs = bg();
+            scene = NewGameScene();
             break;
         case 4:
-            cs = bi();
+            scene = NewEndingScene();
             break;
         case 5:
-            cs = @new(8u);
-            abg((COptionScene*)cs);
+            scene = @new(8u);
+            abg((COptionScene*)scene);
             break;
         case 6:
-            cs = bm();
+            scene = NewStageEditScene();
             break;
         }
 
-        ks = k;
+        sceneNumber = k;
     }
 
     // n textures in a row, each loaded from the placeholder.
-    public static unsafe void bp(CTexture *tex, int n)
+    public static unsafe void LoadTextures(CTexture *tex, int n)
     {
         for (int i = 0; i < n; ++i)
         {
             qi(tex + i);
-            aja(tex + i, oh(gr), ft);
+            aja(tex + i, oh(graphics), texFile);
         }
     }
 
-    public static unsafe void bq(CSound *snd, int n)
+    public static unsafe void LoadSounds(CSound *snd, int n)
     {
         for (int i = 0; i < n; ++i)
         {
             qh(snd + i);
-            agu(snd + i, ds, fw);
+            agu(snd + i, directSound, soundFile);
         }
     }
 
-    public static unsafe void br(CXFile *x, int n, sbyte *file)
+    public static unsafe void LoadModels(CXFile *x, int n, sbyte *file)
     {
         for (int i = 0; i < n; ++i)
         {
             abm(x + i);
-            ajf(x + i, oh(gr), file);
+            ajf(x + i, oh(graphics), file);
         }
     }
 
-    public static unsafe void bs(CStage *self)
+    public static unsafe void LoadStage(CStage *self)
     {
         ow((CMatrix*)self);
-        br((CXFile*)((byte*)self + 80), 1, fg);
-        bp((CTexture*)((byte*)self + 120), 2);
+        LoadModels((CXFile*)((byte*)self + 80), 1, stageModel);
+        LoadTextures((CTexture*)((byte*)self + 120), 2);
     }
 
     // n textures in a row at height y (each scene its own height).
-    public static unsafe void bt(CTexture *tex, int n, float y)
+    public static unsafe void DrawTextures(CTexture *tex, int n, float y)
     {
         for (int i = 0; i < n; ++i)
         {
@@ -262,102 +262,102 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void *ba()
+    public static unsafe void *NewTitleScene()
     {
         CTitleScene *self = (CTitleScene*)@new(360u);
-        bp((CTexture*)((byte*)self + 44), 7);
-        bq((CSound*)((byte*)self + 352), 1);
+        LoadTextures((CTexture*)((byte*)self + 44), 7);
+        LoadSounds((CSound*)((byte*)self + 352), 1);
         agt((CSound*)((byte*)self + 352), 0, true);
         return (self);
     }
 
-    public static unsafe int bb(CTitleScene *self)
+    public static unsafe int TitleFrame(CTitleScene *self)
     {
-        bt((CTexture*)((byte*)self + 44), 7, 0f);
-        if (bl('\r'))
+        DrawTextures((CTexture*)((byte*)self + 44), 7, 0f);
+        if (KeyDown('\r'))
         {
-            tm(ap);
+            tm(app);
             return (1);
         }
 
-        return (bk('O') ? 5 : bk('E') ? 6 : 0);
+        return (KeyHeld('O') ? 5 : KeyHeld('E') ? 6 : 0);
     }
 
-    public static unsafe void *bc()
+    public static unsafe void *NewStoryScene()
     {
         CStoryScene *self = (CStoryScene*)@new(848u);
-        bp((CTexture*)((byte*)self + 540), 5);
-        bq((CSound*)((byte*)self + 808), 5);
+        LoadTextures((CTexture*)((byte*)self + 540), 5);
+        LoadSounds((CSound*)((byte*)self + 808), 5);
         agt((CSound*)((byte*)self + 808), 0, true);
         return (self);
     }
 
-    public static unsafe int bd(CStoryScene *self)
+    public static unsafe int StoryFrame(CStoryScene *self)
     {
-        bt((CTexture*)((byte*)self + 540), 5, 100f);
-        return (bl('\r') ? 2 : 1);
+        DrawTextures((CTexture*)((byte*)self + 540), 5, 100f);
+        return (KeyDown('\r') ? 2 : 1);
     }
 
-    public static unsafe void *be()
+    public static unsafe void *NewStageSelectScene()
     {
         CStageSelectScene *self = (CStageSelectScene*)@new(17008u);
-        bs((CStage*)((byte*)self + 4));
-        br((CXFile*)((byte*)self + 5312), 20, fg);
-        bp((CTexture*)((byte*)self + 6112), 1);
-        bq((CSound*)((byte*)self + 17000), 1);
+        LoadStage((CStage*)((byte*)self + 4));
+        LoadModels((CXFile*)((byte*)self + 5312), 20, stageModel);
+        LoadTextures((CTexture*)((byte*)self + 6112), 1);
+        LoadSounds((CSound*)((byte*)self + 17000), 1);
         return (self);
     }
 
-    public static unsafe int bf(CStageSelectScene *self)
+    public static unsafe int StageSelectFrame(CStageSelectScene *self)
     {
         for (int i = 0; i < 20; ++i)
         {
             ajh((CXFile*)((byte*)self + 5312 + i * 40), (D3DXMATRIX*)((byte*)self + 16));
         }
 
-        bt((CTexture*)((byte*)self + 6112), 1, 200f);
-        return (bl('\r') ? 3 : 2);
+        DrawTextures((CTexture*)((byte*)self + 6112), 1, 200f);
+        return (KeyDown('\r') ? 3 : 2);
     }
 
-    public static unsafe void *bi()
+    public static unsafe void *NewEndingScene()
     {
         CEndingScene *self = (CEndingScene*)@new(160u);
-        bp((CTexture*)((byte*)self + 4), 1);
-        bp((CTexture*)((byte*)self + 92), 1);
-        bq((CSound*)((byte*)self + 152), 1);
+        LoadTextures((CTexture*)((byte*)self + 4), 1);
+        LoadTextures((CTexture*)((byte*)self + 92), 1);
+        LoadSounds((CSound*)((byte*)self + 152), 1);
         agt((CSound*)((byte*)self + 152), 0, true);
         return (self);
     }
 
-    public static unsafe int bj(CEndingScene *self)
+    public static unsafe int EndingFrame(CEndingScene *self)
     {
         su(self);
         ajd((CTexture*)((byte*)self + 4), 0f, 480 - *(int*)((byte*)self + 136));
         ajd((CTexture*)((byte*)self + 92), *(int*)((byte*)self + 140) * 16, 400f);
-        return (bl('\r') ? 0 : 4);
+        return (KeyDown('\r') ? 0 : 4);
     }
 
     // Stage edit: the path at +28124, its name at +28384, the chip number to delete at +28644,
     // the current layer at +6520.
-    public static unsafe void *bm()
+    public static unsafe void *NewStageEditScene()
     {
         byte *self = (byte*)@new(33208u);
         byte *ofn = stackalloc byte[88];
         _iobuf *f;
-        bs((CStage*)(self + 4));
-        br((CXFile*)(self + 5312), 30, fg);
-        bq((CSound*)(self + 6512), 1);
-        bp((CTexture*)(self + 29160), 92);
+        LoadStage((CStage*)(self + 4));
+        LoadModels((CXFile*)(self + 5312), 30, stageModel);
+        LoadSounds((CSound*)(self + 6512), 1);
+        LoadTextures((CTexture*)(self + 29160), 92);
         *(int*)ofn = 88;
-        *(HWND__**)(ofn + 4) = hw;
+        *(HWND__**)(ofn + 4) = window;
         *(byte**)(ofn + 28) = self + 28124;
         *(int*)(ofn + 32) = 260;
         if (GetOpenFileNameA((tagOFNA*)ofn) != 0)
         {
-            SetCurrentDirectoryA((sbyte*)((byte*)ap + 36));
+            SetCurrentDirectoryA((sbyte*)((byte*)app + 36));
         }
 
-        f = fopen((sbyte*)(self + 28124), fr);
+        f = fopen((sbyte*)(self + 28124), readBinary);
         if (f != null)
         {
             fread(self + 6524, 4u, 2700u, f);
@@ -371,34 +371,34 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe int bn(CStageEditScene *self)
+    public static unsafe int StageEditFrame(CStageEditScene *self)
     {
         byte *s = (byte*)self;
         _iobuf *f;
-        if (bl('L'))
+        if (KeyDown('L'))
         {
             *(int*)(s + 6520) = (*(int*)(s + 6520) + 1) % 3;
         }
 
-        *(int*)(s + 28644) += (bl(38) ? 1 : 0) - (bl(40) ? 1 : 0);
-        if (bk('D'))
+        *(int*)(s + 28644) += (KeyDown(38) ? 1 : 0) - (KeyDown(40) ? 1 : 0);
+        if (KeyHeld('D'))
         {
             ach(self, *(int*)(s + 6520), *(int*)(s + 28644));
             um((CStage*)(s + 4), (int*)(s + 6524));
         }
 
         ajh((CXFile*)(s + 84), (D3DXMATRIX*)(s + 16));
-        bt((CTexture*)(s + 29160), 2, 300f);
-        bt((CTexture*)(s + 29248 + *(int*)(s + 6520) * 1320), 30, 300f);
-        ajk(abk(gr), (sbyte*)(s + 28384), 0, 0);
-        if (!bl('\r'))
+        DrawTextures((CTexture*)(s + 29160), 2, 300f);
+        DrawTextures((CTexture*)(s + 29248 + *(int*)(s + 6520) * 1320), 30, 300f);
+        ajk(abk(graphics), (sbyte*)(s + 28384), 0, 0);
+        if (!KeyDown('\r'))
         {
             return (6);
         }
 
-        if (ace(self) && MessageBoxA(hw, fq, (sbyte*)(s + 28384), 4u) == 6)
+        if (ace(self) && MessageBoxA(window, saveQuestion, (sbyte*)(s + 28384), 4u) == 6)
         {
-            f = fopen((sbyte*)(s + 28124), fb);
+            f = fopen((sbyte*)(s + 28124), writeBinary);
             if (f != null)
             {
                 fwrite(s + 6524, 4u, 2700u, f);
@@ -406,11 +406,11 @@ internal unsafe partial class Module
             }
         }
 
-        return (bo());
+        return (BackToTitle());
     }
 
     // Game: members at the offsets zt releases; the point sprites at +16636.
-    public static unsafe void *bg()
+    public static unsafe void *NewGameScene()
     {
         byte *g = (byte*)@new(17236u);
         CChara *ch = (CChara*)(g + 4);
@@ -428,26 +428,26 @@ internal unsafe partial class Module
         int i;
         int k = 0;
         act((CPointSprites*)(g + 16636));
-        bp((CTexture*)(g + 15620), 14);
-        br((CXFile*)(g + 16236), 1, fx);
-        br((CXFile*)(g + 16276), 9, fi);
-        bp((CTexture*)(g + 16676), 10);
-        bp((CTexture*)(g + 17160), 1);
-        bq((CSound*)(g + 17204), 4);
-        bs(st);
+        LoadTextures((CTexture*)(g + 15620), 14);
+        LoadModels((CXFile*)(g + 16236), 1, swordModel);
+        LoadModels((CXFile*)(g + 16276), 9, itemModel);
+        LoadTextures((CTexture*)(g + 16676), 10);
+        LoadTextures((CTexture*)(g + 17160), 1);
+        LoadSounds((CSound*)(g + 17204), 4);
+        LoadStage(st);
         un(st, ef);
         ow((CMatrix*)ch);
         acj((CSkinXFile*)((byte*)ch + 432));
-        aiv((CSkinXFile*)((byte*)ch + 432), oh(gr), fc);
+        aiv((CSkinXFile*)((byte*)ch + 432), oh(graphics), charaModel);
         ry((CSkinObject*)((byte*)ch + 460));
         rc((CSkinObject*)((byte*)ch + 460), (CSkinXFile*)((byte*)ch + 432));
-        bq((CSound*)((byte*)ch + 492), 24);
+        LoadSounds((CSound*)((byte*)ch + 492), 24);
         ahu((CObject*)ch, mw(&p, -1f, 0f, -1f), mw(&q, 1f, 3f, 1f));
         vl(ch, en);
         vm(ch, sw);
         vp(ch, 1000);
         *(CChara**)sw = ch;
-        bp((CTexture*)((byte*)sw + 8288), 2);
+        LoadTextures((CTexture*)((byte*)sw + 8288), 2);
         for (i = 0; i < 5; ++i)
         {
             CSword *w = (CSword*)((byte*)sw + 4 + i * 1652);
@@ -462,7 +462,7 @@ internal unsafe partial class Module
         for (i = 0; i < 30; ++i)
         {
             acj((CSkinXFile*)((byte*)en + 12 + i * 28));
-            aiv((CSkinXFile*)((byte*)en + 12 + i * 28), oh(gr), fe);
+            aiv((CSkinXFile*)((byte*)en + 12 + i * 28), oh(graphics), enemyModel);
         }
 
         xs(en, ch);
@@ -470,9 +470,9 @@ internal unsafe partial class Module
         *(CEfects**)((byte*)en + 856) = ef;
         adh((ShotList*)ss);
         uw(ss, ef);
-        br((CXFile*)((byte*)ss + 16), 1, fh);
-        bp((CTexture*)((byte*)ss + 56), 2);
-        f = fopen(fs, fr);
+        LoadModels((CXFile*)((byte*)ss + 16), 1, shotModel);
+        LoadTextures((CTexture*)((byte*)ss + 56), 2);
+        f = fopen(stageFile, readBinary);
         fread(chip, 4u, 2700u, f);
         fclose(f);
         um(st, chip);
@@ -508,10 +508,10 @@ internal unsafe partial class Module
         return (g);
     }
 
-    // A frame of the game: arrows turn and walk the hero (cw), space jumps, Z (read by wa) readies the orbiting swords,
+    // A frame of the game: arrows turn and walk the hero (WalkHero), space jumps, Z (read by wa) readies the orbiting swords,
     // X throws the first ready one with a shout (afh) and C calls it back; the hero takes each item
     // within 10 with a pose (vg); when his HP is gone he falls (vi) and the title follows.
-    public static unsafe int bh(CGameScene *self)
+    public static unsafe int GameFrame(CGameScene *self)
     {
         byte *g = (byte*)self;
         CChara *ch = (CChara*)(g + 4);
@@ -533,7 +533,7 @@ internal unsafe partial class Module
         ox(&b);
         for (i = 0; i < 4; ++i)
         {
-            if (bk(37 + i))
+            if (KeyHeld(37 + i))
             {
                 *(int*)((byte*)ch + 724) = (i + 3) % 4 * 90;
                 go = true;
@@ -556,7 +556,7 @@ internal unsafe partial class Module
             vs(ch, wl(ch) > 1 ? aef(ch) : 0f, wl(ch) - 1);
         }
 
-        if (bk(' '))
+        if (KeyHeld(' '))
         {
             nv(ch);
         }
@@ -569,13 +569,13 @@ internal unsafe partial class Module
             }
         }
 
-        if (bk('X'))
+        if (KeyHeld('X'))
         {
             afz(sw);
             afh(ch);
         }
 
-        if (bk('C'))
+        if (KeyHeld('C'))
         {
             aga(sw);
         }
@@ -584,7 +584,7 @@ internal unsafe partial class Module
         nu(ch);
         if (go)
         {
-            cw(ch, st);
+            WalkHero(ch, st);
         }
 
         nx(ch);
@@ -600,7 +600,7 @@ internal unsafe partial class Module
             agd(sw);
         }
 
-        cv(st, &p, &bill);
+        PlaceCamera(st, &p, &bill);
         sh(en, false);
         oc((EnemyList*)en);
         while (oe((EnemyList*)en) != null)
@@ -630,7 +630,7 @@ internal unsafe partial class Module
             if (ya(en))
             {
                 aie(ps, (CTexture*)(g + 15752), *no(en, &q), p, 1f, 0.5f);
-                acl(ap);
+                acl(app);
                 xq(en);
             }
             else
@@ -685,7 +685,7 @@ internal unsafe partial class Module
 
                 yx(it);
                 vg(ch);
-                ack(ap);
+                ack(app);
             }
             else
             {
@@ -711,7 +711,7 @@ internal unsafe partial class Module
 
     // A step along the hero's angle (x by its sine, z by its cosine), 0.5 plus the speed boost; none that
     // would leave the field (0..240) or end on a wall chip.
-    public static unsafe void cw(CChara *ch, CStage *st)
+    public static unsafe void WalkHero(CChara *ch, CStage *st)
     {
         D3DXVECTOR3 p;
         double a = tr((CObject*)ch) * Math.PI / 180;
@@ -725,16 +725,16 @@ internal unsafe partial class Module
     }
 
     // The camera behind the hero, turned by the stage's angle (A, S); bill turns a quad to face it.
-    public static unsafe void cv(CStage *st, D3DXVECTOR3 *at, D3DXMATRIX *bill)
+    public static unsafe void PlaceCamera(CStage *st, D3DXVECTOR3 *at, D3DXMATRIX *bill)
     {
         D3DXVECTOR3 eye;
         D3DXVECTOR3 up;
-        float *v = (float*)((byte*)gr + 80);
+        float *v = (float*)((byte*)graphics + 80);
         double r = uo(st) * Math.PI / 180;
         mw(&eye, *(float*)at - (float)Math.Sin(r) * 40f, *(float*)((byte*)at + 4) + 30f, *(float*)((byte*)at + 8) - (float)Math.Cos(r) * 40f);
         mw(&up, 0f, 1f, 0f);
         D3DXMatrixLookAtLH((D3DXMATRIX*)v, &eye, at, &up);
-        ((delegate* unmanaged[Cdecl]<void*, int, D3DXMATRIX*, int>)com(oh(gr), 44))(oh(gr), 2, (D3DXMATRIX*)v);
+        ((delegate* unmanaged[Cdecl]<void*, int, D3DXMATRIX*, int>)com(oh(graphics), 44))(oh(graphics), 2, (D3DXMATRIX*)v);
         D3DXMatrixIdentity(bill);
         for (int i = 0; i < 3; ++i)
         {

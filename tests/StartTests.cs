@@ -200,12 +200,12 @@ public unsafe class StartTests
     [Test]
     public void OptionTakesTheSetting()
     {
-        Module.ks = -1;
+        Module.sceneNumber = -1;
         Module.ib = 3;
-        Module.cb(5);
-        Assert.AreEqual(3, *(int*)((byte*)Module.cs + 4));
-        Assert.AreEqual(5, Module.ca());
-        Module.cb(-1);
+        Module.ChangeScene(5);
+        Assert.AreEqual(3, *(int*)((byte*)Module.scene + 4));
+        Assert.AreEqual(5, Module.SceneFrame());
+        Module.ChangeScene(-1);
     }
 
     // ace: a chip of any layer unlike the saved copy (+17324) is a change.
