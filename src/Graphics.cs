@@ -5,26 +5,26 @@ internal unsafe partial class Module
 {
     // ID3DXAllocateHierarchy methods as the loader calls them (slots 0-3)
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    internal delegate int jf(MY_HIERARCHY *self, sbyte *Name, _D3DXFRAME **NewFrame);
+    internal delegate int CreateFrameProc(MY_HIERARCHY *self, sbyte *Name, _D3DXFRAME **NewFrame);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    internal delegate int jm(MY_HIERARCHY *self, sbyte *Name, int *MeshData, void *Materials, void *Effects, uint NumMaterials, uint *Adjacency, void *SkinInfo, _D3DXMESHCONTAINER **NewContainer);
+    internal delegate int CreateMeshContainerProc(MY_HIERARCHY *self, sbyte *Name, int *MeshData, void *Materials, void *Effects, uint NumMaterials, uint *Adjacency, void *SkinInfo, _D3DXMESHCONTAINER **NewContainer);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    internal delegate int jd(MY_HIERARCHY *self, _D3DXFRAME *Frame);
+    internal delegate int DestroyFrameProc(MY_HIERARCHY *self, _D3DXFRAME *Frame);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    internal delegate int jn(MY_HIERARCHY *self, _D3DXMESHCONTAINER *Container);
+    internal delegate int DestroyMeshContainerProc(MY_HIERARCHY *self, _D3DXMESHCONTAINER *Container);
 
     public static IDirect3DDevice9* dev;
-    static jf kf = ajl;
-    static jm km = ajm;
-    static jd kd = air;
-    static jn kn = ajn;
-    static void **kt;
+    static CreateFrameProc createFrameProc = CreateFrame;
+    static CreateMeshContainerProc createMeshContainerProc = CreateMeshContainer;
+    static DestroyFrameProc destroyFrameProc = air;
+    static DestroyMeshContainerProc destroyMeshContainerProc = DestroyMeshContainer;
+    static void **hierarchyMethods;
 
     [DllImport("d3dx9.dll")]
     public static extern unsafe int D3DXFrameDestroy(_D3DXFRAME* p0, ID3DXAllocateHierarchy* p1);
 
     // releases the COM object that *p holds and clears *p
-    public static unsafe void ajp(void **p)
+    public static unsafe void Release(void **p)
     {
         if (*p != null)
         {
@@ -33,7 +33,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe bool qj(CDirectGraphics *self, HWND__ *hWnd)
+    public static unsafe bool CreateDevice(CDirectGraphics *self, HWND__ *hWnd)
     {
         IDirect3D9 *d3d = Direct3DCreate9(32u);
         *(IDirect3D9**)((byte*)self + 60) = d3d;
@@ -70,31 +70,31 @@ internal unsafe partial class Module
         return (true);
     }
 
-    public static unsafe void qk(CDirectGraphics *self)
+    public static unsafe void BeginFrame(CDirectGraphics *self)
     {
         IDirect3DDevice9 *device = oh(self);
         ((delegate* unmanaged[Cdecl]<void*, uint, void*, uint, uint, float, uint, int>)com(device, 43))(device, 0u, null, 3u, 0xff000000u, 1f, 0u);
         ((delegate* unmanaged[Cdecl]<void*, int>)com(device, 41))(device);
     }
 
-    public static unsafe void ql(CDirectGraphics *self)
+    public static unsafe void EndFrame(CDirectGraphics *self)
     {
         IDirect3DDevice9 *device = oh(self);
         ((delegate* unmanaged[Cdecl]<void*, int>)com(device, 42))(device);
         ((delegate* unmanaged[Cdecl]<void*, void*, void*, void*, void*, int>)com(device, 17))(device, null, null, null, null);
     }
 
-    public static unsafe void qm(CDirectGraphics *self)
+    public static unsafe void ReleaseGraphics(CDirectGraphics *self)
     {
-        ajp((void**)((byte*)self + 72));
-        ajp((void**)((byte*)self + 76));
-        ajp((void**)self);
-        ajp((void**)((byte*)self + 60));
+        Release((void**)((byte*)self + 72));
+        Release((void**)((byte*)self + 76));
+        Release((void**)self);
+        Release((void**)((byte*)self + 60));
         dev = null;
     }
 
     // the texture @0 with its image info @16, and a sprite @4 that draws it
-    public static unsafe bool aja(CTexture *self, IDirect3DDevice9 *Device, sbyte *FileName)
+    public static unsafe bool LoadTexture(CTexture *self, IDirect3DDevice9 *Device, sbyte *FileName)
     {
         if (D3DXCreateTextureFromFileExA(Device, FileName, 0xffffffffu, 0xffffffffu, 1u, 0u, 0, 1, 0xffffffffu, 0xffffffffu, 0xff000000u, (_D3DXIMAGE_INFO*)((byte*)self + 16), null, (IDirect3DTexture9**)self) < 0)
         {
@@ -105,7 +105,7 @@ internal unsafe partial class Module
         return (true);
     }
 
-    public static unsafe void ajd(CTexture *self, float x, float y)
+    public static unsafe void DrawSprite(CTexture *self, float x, float y)
     {
         void *sprite = *(void**)((byte*)self + 4);
         D3DXVECTOR3 pos;
@@ -116,7 +116,7 @@ internal unsafe partial class Module
     }
 
     // a 1x1 quad in the xy plane (TLVERTEX: position, colour (ARGB), uv), drawn as a strip
-    public static unsafe void aje(CTexture *self, D3DXMATRIX *World, uint Color)
+    public static unsafe void DrawQuad(CTexture *self, D3DXMATRIX *World, uint Color)
     {
         TLVERTEX *v = stackalloc TLVERTEX[4];
         for (int i = 0; i < 4; ++i)
@@ -133,7 +133,7 @@ internal unsafe partial class Module
     }
 
     // CXFile: mesh @0, its materials @4 (D3DXMATERIAL, 72 bytes) in the buffer @8, count @12, box @16/@28
-    public static unsafe bool ajf(CXFile *self, IDirect3DDevice9 *Device, sbyte *FileName)
+    public static unsafe bool LoadMesh(CXFile *self, IDirect3DDevice9 *Device, sbyte *FileName)
     {
         if (D3DXLoadMeshFromXA(FileName, 0x220u, Device, null, (ID3DXBuffer**)((byte*)self + 8), null, (uint*)((byte*)self + 12), (ID3DXMesh**)self) < 0)
         {
@@ -152,7 +152,7 @@ internal unsafe partial class Module
         return (true);
     }
 
-    public static unsafe void ajh(CXFile *self, D3DXMATRIX *World)
+    public static unsafe void DrawMesh(CXFile *self, D3DXMATRIX *World)
     {
         void *mesh = *(void**)self;
         ((delegate* unmanaged[Cdecl]<void*, uint, D3DXMATRIX*, int>)com(dev, 44))(dev, 256u, World);
@@ -163,7 +163,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void ajk(ID3DXFont *self, sbyte *Text, int x, int y)
+    public static unsafe void DrawText(ID3DXFont *self, sbyte *Text, int x, int y)
     {
         int *rect = stackalloc int[4];
         rect[0] = x;
@@ -175,20 +175,20 @@ internal unsafe partial class Module
 
     public static unsafe void ajb(CTexture *self)
     {
-        ajp((void**)((byte*)self + 4));
-        ajp((void**)self);
+        Release((void**)((byte*)self + 4));
+        Release((void**)self);
     }
 
     public static unsafe void ajg(CXFile *self)
     {
-        ajp((void**)((byte*)self + 8));
-        ajp((void**)self);
+        Release((void**)((byte*)self + 8));
+        Release((void**)self);
         *(void**)((byte*)self + 4) = null;
         *(uint*)((byte*)self + 12) = 0u;
     }
 
     // CSkinXFile: MY_HIERARCHY @0, root frame @8, animation controller @12
-    public static unsafe bool aiv(CSkinXFile *self, IDirect3DDevice9 *Device, sbyte *FileName)
+    public static unsafe bool LoadSkinMesh(CSkinXFile *self, IDirect3DDevice9 *Device, sbyte *FileName)
     {
         if (D3DXLoadMeshHierarchyFromXA(FileName, 0x220u, Device, (ID3DXAllocateHierarchy*)self, null, (_D3DXFRAME**)((byte*)self + 8), (ID3DXAnimationController**)((byte*)self + 12)) < 0)
         {
@@ -199,7 +199,7 @@ internal unsafe partial class Module
     }
 
     // CSkinObject: model @0, its own animation controller @4, current track @8, free track @12
-    public static unsafe void rc(CSkinObject *self, CSkinXFile *Mesh)
+    public static unsafe void SetSkinMesh(CSkinObject *self, CSkinXFile *Mesh)
     {
         void *ac = *(void**)((byte*)Mesh + 12);
         uint *max = stackalloc uint[4];
@@ -215,21 +215,21 @@ internal unsafe partial class Module
     public static unsafe MY_HIERARCHY *na(MY_HIERARCHY *self)
     {
         nb((ID3DXAllocateHierarchy*)self);
-        if (kt == null)
+        if (hierarchyMethods == null)
         {
-            kt = (void**)@new(16u);
-            kt[0] = (void*)Marshal.GetFunctionPointerForDelegate(kf);
-            kt[1] = (void*)Marshal.GetFunctionPointerForDelegate(km);
-            kt[2] = (void*)Marshal.GetFunctionPointerForDelegate(kd);
-            kt[3] = (void*)Marshal.GetFunctionPointerForDelegate(kn);
+            hierarchyMethods = (void**)@new(16u);
+            hierarchyMethods[0] = (void*)Marshal.GetFunctionPointerForDelegate(createFrameProc);
+            hierarchyMethods[1] = (void*)Marshal.GetFunctionPointerForDelegate(createMeshContainerProc);
+            hierarchyMethods[2] = (void*)Marshal.GetFunctionPointerForDelegate(destroyFrameProc);
+            hierarchyMethods[3] = (void*)Marshal.GetFunctionPointerForDelegate(destroyMeshContainerProc);
         }
 
-        *(void***)self = kt;
+        *(void***)self = hierarchyMethods;
         return (self);
     }
 
-    // CreateFrame: a MYFRAME with its own copy of the name, both matrices identity
-    public static unsafe int ajl(MY_HIERARCHY *self, sbyte *Name, _D3DXFRAME **NewFrame)
+    // a MYFRAME with its own copy of the name, both matrices identity
+    public static unsafe int CreateFrame(MY_HIERARCHY *self, sbyte *Name, _D3DXFRAME **NewFrame)
     {
         MYFRAME *frame = aio((MYFRAME*)@new(144u));
         *(sbyte**)frame = strcpy((sbyte*)@new(strlen(Name) + 1u), Name);
@@ -239,9 +239,9 @@ internal unsafe partial class Module
         return (0);
     }
 
-    // CreateMeshContainer: MYMESHCONTAINER keeps copies of name and materials, and a reference to mesh and skin info;
+    // MYMESHCONTAINER keeps copies of name and materials, and a reference to mesh and skin info;
     // ait adds the bone offsets @36 and the bones' combined matrices @40
-    public static unsafe int ajm(MY_HIERARCHY *self, sbyte *Name, int *MeshData, void *Materials, void *Effects, uint NumMaterials, uint *Adjacency, void *SkinInfo, _D3DXMESHCONTAINER **NewContainer)
+    public static unsafe int CreateMeshContainer(MY_HIERARCHY *self, sbyte *Name, int *MeshData, void *Materials, void *Effects, uint NumMaterials, uint *Adjacency, void *SkinInfo, _D3DXMESHCONTAINER **NewContainer)
     {
         byte *container = (byte*)@new(44u);
         *(sbyte**)container = strcpy((sbyte*)@new(strlen(Name) + 1u), Name);
@@ -260,15 +260,14 @@ internal unsafe partial class Module
         return (0);
     }
 
-    // DestroyMeshContainer
-    public static unsafe int ajn(MY_HIERARCHY *self, _D3DXMESHCONTAINER *Container)
+    public static unsafe int DestroyMeshContainer(MY_HIERARCHY *self, _D3DXMESHCONTAINER *Container)
     {
         delete(*(void**)Container);
         delete(*(void**)((byte*)Container + 12));
         delete(*(void**)((byte*)Container + 36));
         delete(*(void**)((byte*)Container + 40));
-        ajp((void**)((byte*)Container + 8));
-        ajp((void**)((byte*)Container + 28));
+        Release((void**)((byte*)Container + 8));
+        Release((void**)((byte*)Container + 28));
         delete(Container);
         return (0);
     }
@@ -330,21 +329,21 @@ internal unsafe partial class Module
 
     public static unsafe void rd(CSkinXFile *self, D3DXMATRIX Matrix)
     {
-        ajo(*(_D3DXFRAME**)((byte*)self + 8), &Matrix);
+        UpdateFrameMatrices(*(_D3DXFRAME**)((byte*)self + 8), &Matrix);
     }
 
     // combined matrix = own matrix x parent's combined; siblings share the parent, children take this frame's
-    public static unsafe void ajo(_D3DXFRAME *frame, D3DXMATRIX *parent)
+    public static unsafe void UpdateFrameMatrices(_D3DXFRAME *frame, D3DXMATRIX *parent)
     {
         D3DXMatrixMultiply((D3DXMATRIX*)((byte*)frame + 80), (D3DXMATRIX*)((byte*)frame + 4), parent);
         if (*(_D3DXFRAME**)((byte*)frame + 72) != null)
         {
-            ajo(*(_D3DXFRAME**)((byte*)frame + 72), parent);
+            UpdateFrameMatrices(*(_D3DXFRAME**)((byte*)frame + 72), parent);
         }
 
         if (*(_D3DXFRAME**)((byte*)frame + 76) != null)
         {
-            ajo(*(_D3DXFRAME**)((byte*)frame + 76), (D3DXMATRIX*)((byte*)frame + 80));
+            UpdateFrameMatrices(*(_D3DXFRAME**)((byte*)frame + 76), (D3DXMATRIX*)((byte*)frame + 80));
         }
     }
 
@@ -389,10 +388,10 @@ internal unsafe partial class Module
 
     public static unsafe void sa(CSkinObject *self)
     {
-        ajp((void**)((byte*)self + 4));
+        Release((void**)((byte*)self + 4));
     }
 
-    // frames and containers go back through MY_HIERARCHY (air, ajn)
+    // frames and containers go back through MY_HIERARCHY (air, DestroyMeshContainer)
     public static unsafe void rx(CSkinXFile *self)
     {
         if (*(_D3DXFRAME**)((byte*)self + 8) != null)
@@ -401,6 +400,6 @@ internal unsafe partial class Module
             *(_D3DXFRAME**)((byte*)self + 8) = null;
         }
 
-        ajp((void**)((byte*)self + 12));
+        Release((void**)((byte*)self + 12));
     }
 }

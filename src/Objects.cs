@@ -451,7 +451,7 @@ internal unsafe partial class Module
         D3DXVECTOR3 min;
         D3DXVECTOR3 max;
         ry((CSkinObject*)(e + 444));
-        rc((CSkinObject*)(e + 444), XFile);
+        SetSkinMesh((CSkinObject*)(e + 444), XFile);
         to((CObject*)self, Pos);
         tq((CObject*)self, *(float*)((byte*)&Pos + 4));
         *(int*)(e + 468) = Number;
@@ -572,7 +572,7 @@ internal unsafe partial class Module
     public static unsafe void pj(CShot *self)
     {
         ahp((CObject*)self);
-        ajh(*(CXFile**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12));
+        DrawMesh(*(CXFile**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12));
     }
 
     // CEfect: a CMatrix, +76 position, +88 texture, +92 frames that om waits, +96 frames waited,
@@ -615,7 +615,7 @@ internal unsafe partial class Module
 
         ahg((CMatrix*)self, *(D3DXVECTOR3*)(e + 76));
         ahq((CMatrix*)self);
-        aje(*(CTexture**)(e + 88), (D3DXMATRIX*)(e + 12), (uint)(*(int*)(e + 116) << 24 | *(int*)(e + 124) << 16 | *(int*)(e + 128) << 8 | *(int*)(e + 132)));
+        DrawQuad(*(CTexture**)(e + 88), (D3DXMATRIX*)(e + 12), (uint)(*(int*)(e + 116) << 24 | *(int*)(e + 124) << 16 | *(int*)(e + 128) << 8 | *(int*)(e + 132)));
     }
 
     public static unsafe void tt(CEfect *self, D3DXMATRIX Mat)
@@ -662,12 +662,12 @@ internal unsafe partial class Module
             *(D3DXMATRIX*)((byte*)self + 12) = Bill;
             ahg((CMatrix*)self, *(D3DXVECTOR3*)((byte*)self + 76));
             ahq((CMatrix*)self);
-            aje(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12), 0xffffffffu);
+            DrawQuad(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12), 0xffffffffu);
         }
         else
         {
             ahp((CObject*)self);
-            ajh(*(CXFile**)((byte*)self + 436), (D3DXMATRIX*)((byte*)self + 12));
+            DrawMesh(*(CXFile**)((byte*)self + 436), (D3DXMATRIX*)((byte*)self + 12));
         }
     }
 
@@ -687,7 +687,7 @@ internal unsafe partial class Module
         *(D3DXMATRIX*)((byte*)self + 12) = Bill;
         ahg((CMatrix*)self, *(D3DXVECTOR3*)((byte*)self + 76));
         ahq((CMatrix*)self);
-        aje(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12), 0xffffffffu);
+        DrawQuad(*(CTexture**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12), 0xffffffffu);
     }
 
     // CPointSprite: +76 position and +88 colour (Point), +92 texture, +96 end, +108 size, +112 speed.
@@ -706,7 +706,7 @@ internal unsafe partial class Module
         D3DXMatrixScaling((D3DXMATRIX*)((byte*)self + 12), size, size, size);
         ahg((CMatrix*)self, *(D3DXVECTOR3*)((byte*)self + 76));
         ahq((CMatrix*)self);
-        aje(*(CTexture**)((byte*)self + 92), (D3DXMATRIX*)((byte*)self + 12), *(uint*)((byte*)self + 88));
+        DrawQuad(*(CTexture**)((byte*)self + 92), (D3DXMATRIX*)((byte*)self + 12), *(uint*)((byte*)self + 88));
     }
 
     // A frame towards the end; true once there.

@@ -26,12 +26,12 @@ internal unsafe partial class Module
 
     public static unsafe void agx(CSound *self)
     {
-        ajp((void**)self);
+        Release((void**)self);
     }
 
     public static unsafe void agq(CDirectSound *self)
     {
-        ajp((void**)self);
+        Release((void**)self);
     }
 
     public static unsafe int ReadMMIO(HMMIO__ *hmmioIn, _MMCKINFO *pckInRIFF, tWAVEFORMATEX **ppwfxInfo)
@@ -90,7 +90,7 @@ internal unsafe partial class Module
         return (0);
     }
 
-    public static unsafe bool ags(CDirectSound *self, HWND__ *hWnd)
+    public static unsafe bool CreateSoundDevice(CDirectSound *self, HWND__ *hWnd)
     {
         if (DirectSoundCreate8(null, (IDirectSound8**)self, null) < 0)
         {
@@ -102,7 +102,7 @@ internal unsafe partial class Module
         return (((delegate* unmanaged[Cdecl]<void*, HWND__*, uint, int>)com(d, 6))(d, hWnd, 2u) >= 0);
     }
 
-    public static unsafe bool agu(CSound *self, CDirectSound *ds, sbyte *FileName)
+    public static unsafe bool LoadSound(CSound *self, CDirectSound *ds, sbyte *FileName)
     {
         byte *wb = stackalloc byte[48];
         CWaveSoundRead *w = (CWaveSoundRead*)wb;

@@ -49,9 +49,9 @@ internal unsafe partial class Module
         ShowWindow(window, 1);
         UpdateWindow(window);
         graphics = qd((CDirectGraphics*)@new(208u));
-        qj(graphics, window);
+        CreateDevice(graphics, window);
         directSound = qf((CDirectSound*)@new(12u));
-        ags(directSound, window);
+        CreateSoundDevice(directSound, window);
         app = qn((CApp*)@new(556u));
         LoadSounds((CSound*)app, 4);
         ib = (int)GetPrivateProfileIntA(AnsiString("option"), AnsiString("level"), 0, AnsiString("./option.ini"));
@@ -79,9 +79,9 @@ internal unsafe partial class Module
             }
 
             t = timeGetTime();
-            qk(graphics);
+            BeginFrame(graphics);
             k = SceneFrame();
-            ql(graphics);
+            EndFrame(graphics);
             if (k != sceneNumber)
             {
                 ChangeScene(k);
@@ -91,7 +91,7 @@ internal unsafe partial class Module
         ChangeScene(-1);
         qy(app);
         qg(directSound);
-        qm(graphics);
+        ReleaseGraphics(graphics);
         delete(app);
         delete(directSound);
         delete(graphics);
@@ -224,7 +224,7 @@ internal unsafe partial class Module
         for (int i = 0; i < n; ++i)
         {
             qi(tex + i);
-            aja(tex + i, oh(graphics), texFile);
+            LoadTexture(tex + i, oh(graphics), texFile);
         }
     }
 
@@ -233,7 +233,7 @@ internal unsafe partial class Module
         for (int i = 0; i < n; ++i)
         {
             qh(snd + i);
-            agu(snd + i, directSound, soundFile);
+            LoadSound(snd + i, directSound, soundFile);
         }
     }
 
@@ -242,7 +242,7 @@ internal unsafe partial class Module
         for (int i = 0; i < n; ++i)
         {
             abm(x + i);
-            ajf(x + i, oh(graphics), file);
+            LoadMesh(x + i, oh(graphics), file);
         }
     }
 
@@ -258,7 +258,7 @@ internal unsafe partial class Module
     {
         for (int i = 0; i < n; ++i)
         {
-            ajd(tex + i, i * 16, y);
+            DrawSprite(tex + i, i * 16, y);
         }
     }
 
@@ -312,7 +312,7 @@ internal unsafe partial class Module
     {
         for (int i = 0; i < 20; ++i)
         {
-            ajh((CXFile*)((byte*)self + 5312 + i * 40), (D3DXMATRIX*)((byte*)self + 16));
+            DrawMesh((CXFile*)((byte*)self + 5312 + i * 40), (D3DXMATRIX*)((byte*)self + 16));
         }
 
         DrawTextures((CTexture*)((byte*)self + 6112), 1, 200f);
@@ -332,8 +332,8 @@ internal unsafe partial class Module
     public static unsafe int EndingFrame(CEndingScene *self)
     {
         su(self);
-        ajd((CTexture*)((byte*)self + 4), 0f, 480 - *(int*)((byte*)self + 136));
-        ajd((CTexture*)((byte*)self + 92), *(int*)((byte*)self + 140) * 16, 400f);
+        DrawSprite((CTexture*)((byte*)self + 4), 0f, 480 - *(int*)((byte*)self + 136));
+        DrawSprite((CTexture*)((byte*)self + 92), *(int*)((byte*)self + 140) * 16, 400f);
         return (KeyDown('\r') ? 0 : 4);
     }
 
@@ -387,10 +387,10 @@ internal unsafe partial class Module
             um((CStage*)(s + 4), (int*)(s + 6524));
         }
 
-        ajh((CXFile*)(s + 84), (D3DXMATRIX*)(s + 16));
+        DrawMesh((CXFile*)(s + 84), (D3DXMATRIX*)(s + 16));
         DrawTextures((CTexture*)(s + 29160), 2, 300f);
         DrawTextures((CTexture*)(s + 29248 + *(int*)(s + 6520) * 1320), 30, 300f);
-        ajk(abk(graphics), (sbyte*)(s + 28384), 0, 0);
+        DrawText(abk(graphics), (sbyte*)(s + 28384), 0, 0);
         if (!KeyDown('\r'))
         {
             return (6);
@@ -438,9 +438,9 @@ internal unsafe partial class Module
         un(st, ef);
         ow((CMatrix*)ch);
         acj((CSkinXFile*)((byte*)ch + 432));
-        aiv((CSkinXFile*)((byte*)ch + 432), oh(graphics), charaModel);
+        LoadSkinMesh((CSkinXFile*)((byte*)ch + 432), oh(graphics), charaModel);
         ry((CSkinObject*)((byte*)ch + 460));
-        rc((CSkinObject*)((byte*)ch + 460), (CSkinXFile*)((byte*)ch + 432));
+        SetSkinMesh((CSkinObject*)((byte*)ch + 460), (CSkinXFile*)((byte*)ch + 432));
         LoadSounds((CSound*)((byte*)ch + 492), 24);
         ahu((CObject*)ch, mw(&p, -1f, 0f, -1f), mw(&q, 1f, 3f, 1f));
         vl(ch, en);
@@ -462,7 +462,7 @@ internal unsafe partial class Module
         for (i = 0; i < 30; ++i)
         {
             acj((CSkinXFile*)((byte*)en + 12 + i * 28));
-            aiv((CSkinXFile*)((byte*)en + 12 + i * 28), oh(graphics), enemyModel);
+            LoadSkinMesh((CSkinXFile*)((byte*)en + 12 + i * 28), oh(graphics), enemyModel);
         }
 
         xs(en, ch);
@@ -696,10 +696,10 @@ internal unsafe partial class Module
         yh((CThings*)(g + 15608), bill);
         for (i = 0; i < 5; ++i)
         {
-            ajh(*(CXFile**)((byte*)sw + 436 + i * 1652), (D3DXMATRIX*)((byte*)sw + 16 + i * 1652));
+            DrawMesh(*(CXFile**)((byte*)sw + 436 + i * 1652), (D3DXMATRIX*)((byte*)sw + 16 + i * 1652));
         }
 
-        ajh((CXFile*)((byte*)st + 80), (D3DXMATRIX*)((byte*)st + 12));
+        DrawMesh((CXFile*)((byte*)st + 80), (D3DXMATRIX*)((byte*)st + 12));
         if (wd(ch) <= 0)
         {
             vi(ch);

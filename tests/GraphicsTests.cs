@@ -12,7 +12,7 @@ public unsafe class GraphicsTests
     static CSkinXFile* Load()
     {
         var skin = Module.acj((CSkinXFile*)Module.@new(28));
-        Assert.IsTrue(Module.aiv(skin, null, S("../data/model/chara.x")));
+        Assert.IsTrue(Module.LoadSkinMesh(skin, null, S("../data/model/chara.x")));
         return skin;
     }
 
@@ -22,7 +22,7 @@ public unsafe class GraphicsTests
     {
         var skin = Load();
         var obj = Module.ry((CSkinObject*)Module.@new(24));
-        Module.rc(obj, skin);
+        Module.SetSkinMesh(obj, skin);
         D3DXMATRIX world, hand;
         Module.rg(obj, *Module.D3DXMatrixTranslation(&world, 1f, 2f, 3f));
         Module.tj(obj, &hand, S("Hand"));
@@ -36,12 +36,12 @@ public unsafe class GraphicsTests
         Assert.IsTrue(*(void**)((byte*)skin + 8) == null && *(void**)((byte*)skin + 12) == null);
     }
 
-    // J15: a BMP loads with its size, saves to a file; qj makes the font (abl) that abk hands out.
+    // J15: a BMP loads with its size, saves to a file; CreateDevice makes the font (abl) that abk hands out.
     [Test]
     public void TextureLoadsAndSavesAndFontIsMade()
     {
         var g = Module.qd((CDirectGraphics*)Module.@new(208));
-        Assert.IsTrue(Module.qj(g, null));
+        Assert.IsTrue(Module.CreateDevice(g, null));
         Assert.IsTrue(Module.abk(g) != null);
         var bmp = new byte[60];
         bmp[0] = (byte)'B';
@@ -52,13 +52,13 @@ public unsafe class GraphicsTests
         File.WriteAllBytes("g.bmp", bmp);
         File.Delete("g2.bmp");
         var t = Module.qi((CTexture*)Module.@new(44));
-        Assert.IsTrue(Module.aja(t, Module.oh(g), S("g.bmp")));
+        Assert.IsTrue(Module.LoadTexture(t, Module.oh(g), S("g.bmp")));
         Assert.AreEqual(new[] { 2, 1 }, new[] { *(int*)((byte*)t + 16), *(int*)((byte*)t + 20) });
         Module.ajc(t, S("g2.bmp"), 0);
         Assert.AreEqual(bmp, File.ReadAllBytes("g2.bmp"));
         Module.ajb(t);
-        Assert.IsFalse(Module.aja(t, Module.oh(g), S("missing.bmp")));
-        Module.qm(g);
+        Assert.IsFalse(Module.LoadTexture(t, Module.oh(g), S("missing.bmp")));
+        Module.ReleaseGraphics(g);
     }
 
     // rd: a child's combined matrix is its own matrix times its parent's (a turn of the parent carries the child round);
@@ -102,7 +102,7 @@ public unsafe class GraphicsTests
     {
         var skin = Load();
         var obj = Module.ry((CSkinObject*)Module.@new(24));
-        Module.rc(obj, skin);
+        Module.SetSkinMesh(obj, skin);
         D3DXMATRIX world, hand;
         Module.D3DXMatrixIdentity(&world);
         Module.rf(obj, 0.5);

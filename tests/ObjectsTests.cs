@@ -27,8 +27,8 @@ public unsafe class ObjectsTests
 
     static void Skin(CSkinXFile *s, string file)
     {
-        if (Module.dev == null) Module.qj(Module.qd((CDirectGraphics*)Module.@new(208)), null);
-        fixed (byte *f = System.Text.Encoding.ASCII.GetBytes("../data/model/" + file + "\0")) Assert.IsTrue(Module.aiv(Module.acj(s), Module.dev, (sbyte*)f));
+        if (Module.dev == null) Module.CreateDevice(Module.qd((CDirectGraphics*)Module.@new(208)), null);
+        fixed (byte *f = System.Text.Encoding.ASCII.GetBytes("../data/model/" + file + "\0")) Assert.IsTrue(Module.LoadSkinMesh(Module.acj(s), Module.dev, (sbyte*)f));
     }
 
     // a unit-half box turned about X, Y at pos, placed by ahw
@@ -68,7 +68,7 @@ public unsafe class ObjectsTests
     {
         var ch = (CChara*)Module.@new(876);
         Skin((CSkinXFile*)((byte*)ch + 432), "chara.x");
-        Module.rc(Module.ry((CSkinObject*)((byte*)ch + 460)), (CSkinXFile*)((byte*)ch + 432));
+        Module.SetSkinMesh(Module.ry((CSkinObject*)((byte*)ch + 460)), (CSkinXFile*)((byte*)ch + 432));
         *(int*)((byte*)ch + 724) = 90;
         int f = 0, g = 1;
         while (!Module.nu(ch)) ++f;

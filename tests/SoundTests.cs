@@ -56,8 +56,8 @@ public unsafe class SoundTests
 
         var ds = Module.qf((CDirectSound*)Module.@new(12));
         var s = Module.qh((CSound*)Module.@new(8));
-        Assert.True(Module.ags(ds, null));
-        fixed (byte* n = name) Assert.True(Module.agu(s, ds, (sbyte*)n));
+        Assert.True(Module.CreateSoundDevice(ds, null));
+        fixed (byte* n = name) Assert.True(Module.LoadSound(s, ds, (sbyte*)n));
         void* p = *(void**)s, p1, p2;
         uint n1, n2;
         ((delegate* unmanaged[Cdecl]<void*, uint, uint, void**, uint*, void**, uint*, uint, int>)Module.com(p, 11))(p, 0, 6, &p1, &n1, &p2, &n2, 0);
