@@ -9,7 +9,7 @@ internal unsafe partial class Module
     public static int ib;
 
     // Adds a zeroed node of size bytes (next at +next) at the tail of a list and makes it current.
-    public static unsafe byte *aad(void *self, uint size, int next)
+    public static unsafe byte *ListAdd(void *self, uint size, int next)
     {
         byte *node = (byte*)@new(size);
         if (*(byte**)self == null)
@@ -27,7 +27,7 @@ internal unsafe partial class Module
     }
 
     // Unlinks node from a list; returns the node before it (null at the head).
-    public static unsafe byte *aaq(void *self, void *node, int next)
+    public static unsafe byte *ListUnlink(void *self, void *node, int next)
     {
         byte *prev = null;
         byte *p = *(byte**)self;
@@ -55,7 +55,7 @@ internal unsafe partial class Module
     }
 
     // Ends every node of a list (next pointer at +next) through its deleting destructor.
-    public static unsafe void aan(void *self, int next, delegate*<void*, uint, void*> del)
+    public static unsafe void ListDeleteAll(void *self, int next, delegate*<void*, uint, void*> del)
     {
         byte *p = *(byte**)self;
         while (p != null)
@@ -90,47 +90,47 @@ internal unsafe partial class Module
 
     public static unsafe void ail(PointSpriteList *self)
     {
-        aia((CPointSprite*)aad(self, 128u, 124));
+        aia((CPointSprite*)ListAdd(self, 128u, 124));
     }
 
     public static unsafe void pr(EfectList *self)
     {
-        ow((CMatrix*)aad(self, 236u, 232));
+        ow((CMatrix*)ListAdd(self, 236u, 232));
     }
 
     public static unsafe void ps(ShotList *self)
     {
-        ow((CMatrix*)aad(self, 564u, 560));
+        ow((CMatrix*)ListAdd(self, 564u, 560));
     }
 
     public static unsafe void sk(EnemyList *self)
     {
-        ow((CMatrix*)aad(self, 1244u, 1240));
+        ow((CMatrix*)ListAdd(self, 1244u, 1240));
     }
 
     public static unsafe void aav(ThingList *self)
     {
-        ow((CMatrix*)aad(self, 440u, 436));
+        ow((CMatrix*)ListAdd(self, 440u, 436));
     }
 
     public static unsafe void aax(ItemList *self)
     {
-        ow((CMatrix*)aad(self, 576u, 572));
+        ow((CMatrix*)ListAdd(self, 576u, 572));
     }
 
     // aim, aau, aay: the node after the removed one becomes current (a loop steps only when it keeps a node).
     public static unsafe void aim(PointSpriteList *self, CPointSprite *node)
     {
         CPointSprite *next = *(CPointSprite**)((byte*)node + 124);
-        aaq(self, node, 124);
-        ain(node, 1u);
+        ListUnlink(self, node, 124);
+        DeletePointSprite(node, 1u);
         *(CPointSprite**)((byte*)self + 8) = next;
     }
 
     public static unsafe void aau(EnemyList *self, CEnemy *node)
     {
         CEnemy *next = *(CEnemy**)((byte*)node + 1240);
-        aaq(self, node, 1240);
+        ListUnlink(self, node, 1240);
         sm(node, 1u);
         *(CEnemy**)((byte*)self + 8) = next;
     }
@@ -138,7 +138,7 @@ internal unsafe partial class Module
     public static unsafe void aay(ItemList *self, CItem *node)
     {
         CItem *next = *(CItem**)((byte*)node + 572);
-        aaq(self, node, 572);
+        ListUnlink(self, node, 572);
         abc(node, 1u);
         *(CItem**)((byte*)self + 8) = next;
     }
@@ -147,47 +147,47 @@ internal unsafe partial class Module
     public static unsafe void ph(CShots *self)
     {
         CShot *node = *(CShot**)((byte*)self + 8);
-        *(CShot**)((byte*)self + 8) = (CShot*)aaq(self, node, 560);
+        *(CShot**)((byte*)self + 8) = (CShot*)ListUnlink(self, node, 560);
         pu(node, 1u);
     }
 
     public static unsafe void aap(PointSpriteList *self)
     {
-        aan(self, 124, (delegate*<void*, uint, void*>)(delegate*<CPointSprite*, uint, void*>)&ain);
+        ListDeleteAll(self, 124, (delegate*<void*, uint, void*>)(delegate*<CPointSprite*, uint, void*>)&DeletePointSprite);
         adf(self);
     }
 
     public static unsafe void aar(EfectList *self)
     {
-        aan(self, 232, (delegate*<void*, uint, void*>)(delegate*<CEfect*, uint, void*>)&on);
+        ListDeleteAll(self, 232, (delegate*<void*, uint, void*>)(delegate*<CEfect*, uint, void*>)&DeleteEfect);
         adg(self);
     }
 
     public static unsafe void aas(ShotList *self)
     {
-        aan(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&pu);
+        ListDeleteAll(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&pu);
         adh(self);
     }
 
     public static unsafe void sl(EnemyList *self)
     {
-        aan(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&sm);
+        ListDeleteAll(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&sm);
         adi(self);
     }
 
     public static unsafe void aaw(ThingList *self)
     {
-        aan(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&abb);
+        ListDeleteAll(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&abb);
         adj(self);
     }
 
     public static unsafe void aaz(ItemList *self)
     {
-        aan(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&abc);
+        ListDeleteAll(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&abc);
         adk(self);
     }
 
-    public static unsafe void *on(CEfect *self, uint flags)
+    public static unsafe void *DeleteEfect(CEfect *self, uint flags)
     {
         if ((flags & 1u) != 0u)
         {
@@ -197,7 +197,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void *ain(CPointSprite *self, uint flags)
+    public static unsafe void *DeletePointSprite(CPointSprite *self, uint flags)
     {
         if ((flags & 1u) != 0u)
         {
@@ -242,7 +242,7 @@ internal unsafe partial class Module
     }
 
     // The world matrix of an object from its angle (+88) and position (+76), and its box placed by it.
-    public static unsafe void ahp(CObject *self)
+    public static unsafe void PlaceObject(CObject *self)
     {
         ahf((CMatrix*)self);
         ahj((CMatrix*)self, *(int*)((byte*)self + 88));
@@ -263,15 +263,15 @@ internal unsafe partial class Module
     }
 
     // An object's half size (+96, read by rj) and its box from the corners of its model.
-    public static unsafe void ahu(CObject *self, D3DXVECTOR3 *Min, D3DXVECTOR3 *Max)
+    public static unsafe void SetObjectBox(CObject *self, D3DXVECTOR3 *Min, D3DXVECTOR3 *Max)
     {
         my(Max, (D3DXVECTOR3*)((byte*)self + 96), Min);
         ov((D3DXVECTOR3*)((byte*)self + 96), 0.5f);
-        ahv((COBB*)((byte*)self + 108), Min, Max);
+        SetBoxCorners((COBB*)((byte*)self + 108), Min, Max);
     }
 
     // COBB: the BBOX at 0 (centre @0, matrix @12, model corners @76 and @88, axes, half lengths).
-    public static unsafe void ahv(COBB *self, D3DXVECTOR3 *Min, D3DXVECTOR3 *Max)
+    public static unsafe void SetBoxCorners(COBB *self, D3DXVECTOR3 *Min, D3DXVECTOR3 *Max)
     {
         *(D3DXVECTOR3*)((byte*)self + 76) = *Min;
         *(D3DXVECTOR3*)((byte*)self + 88) = *Max;
@@ -314,7 +314,7 @@ internal unsafe partial class Module
     }
 
     // Separating axes: the three of each box and the nine crossings of theirs.
-    public static unsafe bool ahy(BBOX *BBoxA, BBOX *BBoxB)
+    public static unsafe bool BoxesHit(BBOX *BBoxA, BBOX *BBoxB)
     {
         D3DXVECTOR3 d;
         D3DXVECTOR3 axis;
@@ -346,7 +346,7 @@ internal unsafe partial class Module
         ow((CMatrix*)self);
         *(CXFile**)((byte*)self + 432) = XFile;
         *(CTexture**)((byte*)self + 1636) = CTex;
-        ahu((CObject*)self, (D3DXVECTOR3*)((byte*)XFile + 16), (D3DXVECTOR3*)((byte*)XFile + 28));
+        SetObjectBox((CObject*)self, (D3DXVECTOR3*)((byte*)XFile + 16), (D3DXVECTOR3*)((byte*)XFile + 28));
         *(float*)((byte*)self + 548) = 1f;
         *(float*)((byte*)self + 1644) = 10f;
         *(int*)((byte*)self + 520) = 0;
@@ -354,7 +354,7 @@ internal unsafe partial class Module
     }
 
     // Where the sword sits on its ring around the hero (five swords 72 degrees apart) at Angle.
-    public static unsafe D3DXVECTOR3 *aes(CSword *self, D3DXVECTOR3 *result, int Angle)
+    public static unsafe D3DXVECTOR3 *OrbitPosition(CSword *self, D3DXVECTOR3 *result, int Angle)
     {
         int i = (int)(((byte*)self - (byte*)*(CSwords**)((byte*)self + 448) - 4) / 1652);
         double a = (Angle + i * 72) * Math.PI / 180;
@@ -381,7 +381,7 @@ internal unsafe partial class Module
         }
         else if (*state == 2 || *state == 3)
         {
-            ra(aes(self, &d, *(int*)((byte*)*(CSwords**)((byte*)self + 448) + 8276)), pos);
+            ra(OrbitPosition(self, &d, *(int*)((byte*)*(CSwords**)((byte*)self + 448) + 8276)), pos);
             float len = D3DXVec3Length(&d);
             if (len <= *(float*)((byte*)self + 548))
             {
@@ -423,7 +423,7 @@ internal unsafe partial class Module
     {
         if (*(int*)((byte*)self + 520) == 0)
         {
-            aes(self, (D3DXVECTOR3*)((byte*)self + 76), Angle);
+            OrbitPosition(self, (D3DXVECTOR3*)((byte*)self + 76), Angle);
         }
 
         for (int i = 0; i < 3; ++i)
@@ -466,9 +466,9 @@ internal unsafe partial class Module
         *(int*)(e + 520) = 10;
         *(int*)(e + 528) = 150 - EnemyType % 10 * 5;
         *(int*)(e + 1236) = 46;
-        ahu((CObject*)self, mw(&min, -1.5f * s, 0f, -1.5f * s), mw(&max, 1.5f * s, 3f * s, 1.5f * s));
-        ahv((COBB*)(e + 532), mw(&min, -1.5f * s, 0f, s), mw(&max, 1.5f * s, 3f * s, 4f * s));
-        ahv((COBB*)(e + 852), mw(&min, -s, -s, -s), mw(&max, s, s, s));
+        SetObjectBox((CObject*)self, mw(&min, -1.5f * s, 0f, -1.5f * s), mw(&max, 1.5f * s, 3f * s, 1.5f * s));
+        SetBoxCorners((COBB*)(e + 532), mw(&min, -1.5f * s, 0f, s), mw(&max, 1.5f * s, 3f * s, 4f * s));
+        SetBoxCorners((COBB*)(e + 852), mw(&min, -s, -s, -s), mw(&max, s, s, s));
     }
 
     public static unsafe void rm(CEnemy *self, bool bPause)
@@ -565,13 +565,13 @@ internal unsafe partial class Module
         my(&EndPos, v, &Pos);
         *(int*)(s + 88) = (int)(atan2(*(float*)v, *(float*)((byte*)v + 8)) * 180f / 3.14159265f);
         ov(D3DXVec3Normalize(v, v), Speed);
-        ahu((CObject*)self, (D3DXVECTOR3*)((byte*)XFile + 16), (D3DXVECTOR3*)((byte*)XFile + 28));
-        ahp((CObject*)self);
+        SetObjectBox((CObject*)self, (D3DXVECTOR3*)((byte*)XFile + 16), (D3DXVECTOR3*)((byte*)XFile + 28));
+        PlaceObject((CObject*)self);
     }
 
     public static unsafe void pj(CShot *self)
     {
-        ahp((CObject*)self);
+        PlaceObject((CObject*)self);
         DrawMesh(*(CXFile**)((byte*)self + 432), (D3DXMATRIX*)((byte*)self + 12));
     }
 
@@ -652,7 +652,7 @@ internal unsafe partial class Module
         *(CXFile**)((byte*)self + 436) = cx;
         to((CObject*)self, Pos);
         *(int*)((byte*)self + 548) = Num;
-        ahu((CObject*)self, (D3DXVECTOR3*)((byte*)cx + 16), (D3DXVECTOR3*)((byte*)cx + 28));
+        SetObjectBox((CObject*)self, (D3DXVECTOR3*)((byte*)cx + 16), (D3DXVECTOR3*)((byte*)cx + 28));
     }
 
     public static unsafe void os(CItem *self, D3DXMATRIX Bill)
@@ -666,7 +666,7 @@ internal unsafe partial class Module
         }
         else
         {
-            ahp((CObject*)self);
+            PlaceObject((CObject*)self);
             DrawMesh(*(CXFile**)((byte*)self + 436), (D3DXMATRIX*)((byte*)self + 12));
         }
     }

@@ -442,7 +442,7 @@ internal unsafe partial class Module
         ry((CSkinObject*)((byte*)ch + 460));
         SetSkinMesh((CSkinObject*)((byte*)ch + 460), (CSkinXFile*)((byte*)ch + 432));
         LoadSounds((CSound*)((byte*)ch + 492), 24);
-        ahu((CObject*)ch, mw(&p, -1f, 0f, -1f), mw(&q, 1f, 3f, 1f));
+        SetObjectBox((CObject*)ch, mw(&p, -1f, 0f, -1f), mw(&q, 1f, 3f, 1f));
         vl(ch, en);
         vm(ch, sw);
         vp(ch, 1000);
@@ -609,7 +609,7 @@ internal unsafe partial class Module
             si(en, false);
             for (i = 0; i < 5; ++i)
             {
-                if (xb(sw, i) && ahy(ww(sw, &a, i), xu(en, &b)))
+                if (xb(sw, i) && BoxesHit(ww(sw, &a, i), xu(en, &b)))
                 {
                     xp(en, DamageCalculation(wy(sw, i) + wh(ch), xx(en)));
                     xo(en, *ov(D3DXVec3Normalize(&q, my(no(en, &q), &q, &p)), 0.5f));
@@ -620,7 +620,7 @@ internal unsafe partial class Module
 
             for (i = 0; i < 2; ++i)
             {
-                if (xy(en, i) && ahy(xv(en, &a, i), ts((CObject*)ch, &b)))
+                if (xy(en, i) && BoxesHit(xv(en, &a, i), ts((CObject*)ch, &b)))
                 {
                     vp(ch, -DamageCalculation(xw(en), wf(ch) + wi(ch)));
                     vf(ch);
@@ -644,7 +644,7 @@ internal unsafe partial class Module
         while (pq((ShotList*)ss) != null)
         {
             pn(ss);
-            if (ahy(uy(ss, &a), ts((CObject*)ch, &b)))
+            if (BoxesHit(uy(ss, &a), ts((CObject*)ch, &b)))
             {
                 vp(ch, -DamageCalculation(ux(ss), wf(ch) + wi(ch)));
                 ph(ss);

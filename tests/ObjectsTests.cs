@@ -36,7 +36,7 @@ public unsafe class ObjectsTests
     {
         var o = (CObject*)Module.@new(432);
         D3DXVECTOR3 min = V(-1, -1, -1), max = V(1, 1, 1);
-        Module.ahu(o, &min, &max);
+        Module.SetObjectBox(o, &min, &max);
         var m = (CMatrix*)o;
         Module.ahf(m);
         Module.ahl(m, ax);
@@ -81,7 +81,7 @@ public unsafe class ObjectsTests
         Assert.AreEqual(new[] { 1000, 14 }, new[] { Module.wd(ch), *(int*)((byte*)ch + 796) });
         Module.to((CObject*)ch, V(10, 2, 20));
         D3DXVECTOR3 min = V(-1, 0, -1), max = V(1, 2, 3);
-        Module.ahu((CObject*)ch, &min, &max);
+        Module.SetObjectBox((CObject*)ch, &min, &max);
         Module.vd(ch, false);
         BBOX b;
         float *c = (float*)Module.ts((CObject*)ch, &b);
@@ -235,12 +235,12 @@ public unsafe class ObjectsTests
     public void HitsAndDamage()
     {
         BBOX a, b;
-        Assert.IsTrue(Module.ahy(Box(0, 0, V(0, 0, 0), &a), Box(0, 30, V(2.3f, 1, 0), &b)));
-        Assert.IsFalse(Module.ahy(&a, Box(0, 0, V(2.1f, 0, 0), &b)));
+        Assert.IsTrue(Module.BoxesHit(Box(0, 0, V(0, 0, 0), &a), Box(0, 30, V(2.3f, 1, 0), &b)));
+        Assert.IsFalse(Module.BoxesHit(&a, Box(0, 0, V(2.1f, 0, 0), &b)));
         Box(45, 0, V(0, 0, 0), &a);
-        Assert.IsTrue(Module.ahy(&a, Box(0, 45, V(0, 0, 2.7f), &b)));
-        Assert.IsFalse(Module.ahy(&a, Box(0, 45, V(0, 0, 3f), &b)));
-        Assert.IsFalse(Module.ahy(&b, &a));
+        Assert.IsTrue(Module.BoxesHit(&a, Box(0, 45, V(0, 0, 2.7f), &b)));
+        Assert.IsFalse(Module.BoxesHit(&a, Box(0, 45, V(0, 0, 3f), &b)));
+        Assert.IsFalse(Module.BoxesHit(&b, &a));
         Assert.AreEqual(15, Module.DamageCalculation(40, 20));
         for (int i = 0; i < 20; ++i) Assert.AreEqual(0, Module.DamageCalculation(2, 40));
     }
