@@ -1067,10 +1067,10 @@ internal unsafe partial class Module
     public static unsafe void su(CEndingScene *self)
     {
         *(int*)((byte*)self + 136) += 1;
-        fp += 1;
-        if (fp >= 10)
+        endingAnimFrames += 1;
+        if (endingAnimFrames >= 10)
         {
-            fp = 0;
+            endingAnimFrames = 0;
             *(int*)((byte*)self + 140) += 1;
             if (*(int*)((byte*)self + 140) >= 4)
             {
@@ -2225,7 +2225,7 @@ internal unsafe partial class Module
 
     public static unsafe int abg(COptionScene *self)
     {
-        *(int*)((byte*)self + 4) = ib;
+        *(int*)((byte*)self + 4) = optionLevel;
         return (0);
     }
 

@@ -5,8 +5,8 @@ using System;
 
 internal unsafe partial class Module
 {
-    public static int fp;
-    public static int ib;
+    public static int endingAnimFrames;
+    public static int optionLevel;
 
     // Adds a zeroed node of size bytes (next at +next) at the tail of a list and makes it current.
     public static unsafe byte *ListAdd(void *self, uint size, int next)

@@ -54,7 +54,7 @@ internal unsafe partial class Module
         CreateSoundDevice(directSound, window);
         app = qn((CApp*)@new(556u));
         LoadSounds((CSound*)app, 4);
-        ib = (int)GetPrivateProfileIntA(AnsiString("option"), AnsiString("level"), 0, AnsiString("./option.ini"));
+        optionLevel = (int)GetPrivateProfileIntA(AnsiString("option"), AnsiString("level"), 0, AnsiString("./option.ini"));
         timeBeginPeriod(1u);
         ChangeScene(0);
         t = timeGetTime();

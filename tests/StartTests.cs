@@ -196,12 +196,12 @@ public unsafe class StartTests
         Assert.AreEqual(new[] { "faffffff", "f5ffffff", "f0ffffff" }, c.Take(3).Select(l => l.Split(' ').Last()));
     }
 
-    // J14: the option scene takes ib on entry and stays while RET is up.
+    // J14: the option scene takes optionLevel on entry and stays while RET is up.
     [Test]
     public void OptionTakesTheSetting()
     {
         Module.sceneNumber = -1;
-        Module.ib = 3;
+        Module.optionLevel = 3;
         Module.ChangeScene(5);
         Assert.AreEqual(3, *(int*)((byte*)Module.scene + 4));
         Assert.AreEqual(5, Module.SceneFrame());
