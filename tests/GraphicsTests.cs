@@ -16,7 +16,7 @@ public unsafe class GraphicsTests
         return skin;
     }
 
-    // J10: chara.x loads through MY_HIERARCHY; the Hand bone's matrix follows the world matrix that rg gives.
+    // chara.x loads through MY_HIERARCHY; the Hand bone's matrix follows the world matrix that rg gives.
     [Test]
     public void SkinnedModelPlacesItsBones()
     {
@@ -36,7 +36,7 @@ public unsafe class GraphicsTests
         Assert.IsTrue(*(void**)((byte*)skin + 8) == null && *(void**)((byte*)skin + 12) == null);
     }
 
-    // J15: a BMP loads with its size, saves to a file; CreateDevice makes the font (abl) that abk hands out.
+    // a BMP loads with its size, saves to a file; CreateDevice makes the font (abl) that abk hands out.
     [Test]
     public void TextureLoadsAndSavesAndFontIsMade()
     {

@@ -47,7 +47,7 @@ public unsafe class ObjectsTests
         return (Module.ts(o, b));
     }
 
-    // J3 and um: chip row i is i high; ground on the chip's two triangles; a wall chip (28) is
+    // um: chip row i is i high; ground on the chip's two triangles; a wall chip (28) is
     // flagged and raises its corner, a hole chip (29) sinks its corner to 0
     [Test]
     public void StageGroundWallsHoles()
@@ -61,7 +61,7 @@ public unsafe class ObjectsTests
         Assert.AreEqual(R(5.375f, 5.875f, 28, 0, 2.5f), R(Module.py(st, V(41, 0, 43)), Module.py(st, V(47, 0, 47)), Module.py(st, V(32, 0, 24)), Module.py(st, V(80, 0, 80)), Module.py(st, V(82, 0, 80))));
     }
 
-    // J4: the hero turns 20 degrees a frame, jumps and lands, HP capped at 1000, a hit changes the animation;
+    // the hero turns 20 degrees a frame, jumps and lands, HP capped at 1000, a hit changes the animation;
     // vd faces and places it and its box
     [Test]
     public void HeroTurnsJumpsAndIsPlaced()
@@ -88,7 +88,7 @@ public unsafe class ObjectsTests
         Assert.AreEqual(R(11, 3, 20, 0, 0, -1, 1, 1, 2), R(c[0], c[1], c[2], c[28], c[29], c[30], c[37], c[38], c[39]));
     }
 
-    // J5: swords on a ring 3 from the hero; the ready one is thrown the way the hero faces,
+    // swords on a ring 3 from the hero; the ready one is thrown the way the hero faces,
     // flies 100 frames, comes back and swings upright the shorter way
     [Test]
     public void SwordsOrbitThrowAndReturn()
@@ -127,7 +127,7 @@ public unsafe class ObjectsTests
         Assert.AreEqual(new[] { 270, 0, 0 }, new[] { I(s0, 480), I(s0, 484), I(s0, 488) });
     }
 
-    // J6: an enemy walks up to the hero, opens its blow window, fires from its hand, reels
+    // an enemy walks up to the hero, opens its blow window, fires from its hand, reels
     // after damage while knocked back, is removed once dead
     [Test]
     public void EnemyLivesAndDies()
@@ -166,7 +166,7 @@ public unsafe class ObjectsTests
         Module.sj(en);
     }
 
-    // J7 and pk: shots end in the ground, at the edge, after 500 frames; each of four edges ends one
+    // pk: shots end in the ground, at the edge, after 500 frames; each of four edges ends one
     [Test]
     public void ShotsFlyAndEnd()
     {
@@ -196,7 +196,7 @@ public unsafe class ObjectsTests
         }
     }
 
-    // J8: an effect waits, then fades; a sword item taken, the status item left; things counted
+    // an effect waits, then fades; a sword item taken, the status item left; things counted
     // and cleared; a point sprite leaves the list at its end
     [Test]
     public void EffectsItemsThingsPointSprites()
@@ -229,7 +229,7 @@ public unsafe class ObjectsTests
         Assert.AreEqual(5, f);
     }
 
-    // J9 and CompareLength: placed boxes meet or not, also where only a crossed axis (Z, edges 2.83
+    // CompareLength: placed boxes meet or not, also where only a crossed axis (Z, edges 2.83
     // apart) parts them; the damage formula and its floor (RAND(0, 1) is always 0)
     [Test]
     public void HitsAndDamage()

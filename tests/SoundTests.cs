@@ -30,7 +30,7 @@ public unsafe class SoundTests
         fixed (byte* n = name) return Module.ahb(w, (sbyte*)n);
     }
 
-    // J11: the format and the data chunk read through ahb/ahd, then a buffer loaded, played, stopped, released
+    // the format and the data chunk read through ahb/ahd, then a buffer loaded, played, stopped, released
     [Test]
     public void WavReadIntoBufferPlayedAndReleased()
     {

@@ -93,7 +93,7 @@ public unsafe class StartTests
         return (Enumerable.Range(0, 2700).Select(i => System.BitConverter.ToInt32(b, i * 4)).ToArray());
     }
 
-    // J1: the key file ends at once, so the window closes on the first frame: the title is drawn once,
+    // the key file ends at once, so the window closes on the first frame: the title is drawn once,
     // WM_CLOSE, WM_QUIT, everything is released and Main returns 0.
     [Test]
     public void StartsAndQuits()
@@ -102,7 +102,7 @@ public unsafe class StartTests
         Assert.AreEqual(7, lines.Count(l => l.StartsWith("draw sprite")));
     }
 
-    // J2: each scene draws at its own height (title 0, story 100, select 200, edit 300, ending 400), the
+    // each scene draws at its own height (title 0, story 100, select 200, edit 300, ending 400), the
     // game draws the hero, a scene with music starts it (+), the edit's box asks (B): the walk goes
     // title, option (the title anew), stage edit, title, story, select, game, ending, title and quits.
     // RET held for 5 frames moves from the title to the story only.
@@ -130,7 +130,7 @@ public unsafe class StartTests
         Assert.AreEqual(new[] { "0", "100" }, lines.Where(l => l.StartsWith("draw sprite")).Select(l => l.Split(' ').Last()).Distinct());
     }
 
-    // J12: in the walk's stage edit, UP (held 3 frames, counted once), UP, D deletes chip number 2 from
+    // in the walk's stage edit, UP (held 3 frames, counted once), UP, D deletes chip number 2 from
     // layer 0 only; ace finds the change, the box shows the file's name without its extension, YES writes the file.
     [Test]
     public void StageEditDeletesAndSaves()
@@ -146,7 +146,7 @@ public unsafe class StartTests
         Assert.AreNotEqual(was, now);
     }
 
-    // J13: su each frame: the roll (at 480 - frames) rises a line a frame, the animation steps every
+    // su each frame: the roll (at 480 - frames) rises a line a frame, the animation steps every
     // 10 frames and wraps after 4 steps.
     [Test]
     public void EndingScrollsAndAnimates()
@@ -159,7 +159,7 @@ public unsafe class StartTests
         Assert.AreEqual("draw sprite tex.bmp at 0 400", l[l.IndexOf("draw sprite tex.bmp at 0 440") + 1]);
     }
 
-    // J3, J4: the arrows walk the hero 0.5 a frame, over the hill, but not onto the wall chip; the status item's
+    // the arrows walk the hero 0.5 a frame, over the hill, but not onto the wall chip; the status item's
     // (second in the list) speed (0.1) runs its 300 frames from the frame it is taken, then the step is 0.5 again.
     [Test]
     public void HeroWalksAndHisBoostRunsOut()
@@ -172,7 +172,7 @@ public unsafe class StartTests
         Assert.Greater(h.Max(p => p[1]), 2f);
     }
 
-    // J6: the enemy at x 204 spawns on the wall chip's slope (y 14) and walks down onto the flat (y 0); the first
+    // the enemy at x 204 spawns on the wall chip's slope (y 14) and walks down onto the flat (y 0); the first
     // shots (boss, then the two type-0 enemies, in list order) each start within 2 of the enemy that fired it.
     [Test]
     public void EnemiesStandOnTheGroundAndShootFromTheirHands()
@@ -188,7 +188,7 @@ public unsafe class StartTests
         }
     }
 
-    // J8: the last hit's effect waits a frame, then its alpha falls 5 a frame, in the colour of its quad.
+    // the last hit's effect waits a frame, then its alpha falls 5 a frame, in the colour of its quad.
     [Test]
     public void HitEffectFades()
     {
@@ -196,7 +196,7 @@ public unsafe class StartTests
         Assert.AreEqual(new[] { "faffffff", "f5ffffff", "f0ffffff" }, c.Take(3).Select(l => l.Split(' ').Last()));
     }
 
-    // J14: the option scene takes optionLevel on entry and stays while RET is up.
+    // the option scene takes optionLevel on entry and stays while RET is up.
     [Test]
     public void OptionTakesTheSetting()
     {
