@@ -2894,15 +2894,13 @@ internal unsafe partial class Module
 
     public static unsafe int WaveOpenFile(sbyte *strFileName, HMMIO__ **phmmioIn, tWAVEFORMATEX **ppwfxInfo, _MMCKINFO *pckInRIFF)
     {
-        HMMIO__ *hmmioIn;
-        hmmioIn = mmioOpenA(strFileName, null, 65536u);
+        HMMIO__ *hmmioIn = mmioOpenA(strFileName, null, 65536u);
         if (hmmioIn == null)
         {
             return (-2147467259);
         }
 
-        int r;
-        r = ReadMMIO(hmmioIn, pckInRIFF, ppwfxInfo);
+        int r = ReadMMIO(hmmioIn, pckInRIFF, ppwfxInfo);
         if (r < 0)
         {
             mmioClose(hmmioIn, 0u);
@@ -2953,38 +2951,29 @@ internal unsafe partial class Module
             *(tWAVEFORMATEX**)self = null;
         }
 
-        int r;
-        r = WaveOpenFile(strFilename, (HMMIO__**)((byte*)self + 4), (tWAVEFORMATEX**)self, (_MMCKINFO*)((byte*)self + 28));
+        int r = WaveOpenFile(strFilename, (HMMIO__**)((byte*)self + 4), (tWAVEFORMATEX**)self, (_MMCKINFO*)((byte*)self + 28));
         if (r < 0)
         {
             return (r);
         }
 
-        int hr;
-        hr = ahc(self);
-        return (hr);
+        return (ahc(self));
     }
 
     public static unsafe int ahc(CWaveSoundRead *self)
     {
-        int r;
-        r = WaveStartDataRead((HMMIO__**)((byte*)self + 4), (_MMCKINFO*)((byte*)self + 8), (_MMCKINFO*)((byte*)self + 28));
-        return (r);
+        return (WaveStartDataRead((HMMIO__**)((byte*)self + 4), (_MMCKINFO*)((byte*)self + 8), (_MMCKINFO*)((byte*)self + 28)));
     }
 
     public static unsafe int ahd(CWaveSoundRead *self, uint nSizeToRead, byte *pbData, uint *pnSizeRead)
     {
-        int r;
-        r = WaveReadFile(*(HMMIO__**)((byte*)self + 4), nSizeToRead, pbData, (_MMCKINFO*)((byte*)self + 8), pnSizeRead);
-        return (r);
+        return (WaveReadFile(*(HMMIO__**)((byte*)self + 4), nSizeToRead, pbData, (_MMCKINFO*)((byte*)self + 8), pnSizeRead));
     }
 
     public static unsafe int ahe(CWaveSoundRead *self)
     {
         mmioClose(*(HMMIO__**)((byte*)self + 4), 0u);
-        int r;
-        r = 0;
-        return (r);
+        return (0);
     }
 
     public static unsafe void ahf(CMatrix *self)
@@ -3015,8 +3004,6 @@ internal unsafe partial class Module
         float Temp;
         float LengthBBoxABBoxB;
         LengthDistance = fabsf(D3DXVec3Dot(Distance, Separate));
-        LengthBBoxABBoxB = 0.0f;
-        Temp = 0.0f;
         LengthBBoxABBoxB = fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 112), Separate) * *(float*)((byte*)BBoxA + 148)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 124), Separate) * *(float*)((byte*)BBoxA + 152)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 136), Separate) * *(float*)((byte*)BBoxA + 156));
         Temp = fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 112), Separate) * *(float*)((byte*)BBoxB + 148)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 124), Separate) * *(float*)((byte*)BBoxB + 152)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 136), Separate) * *(float*)((byte*)BBoxB + 156));
         if (LengthDistance > LengthBBoxABBoxB + Temp)
