@@ -7,6 +7,7 @@ internal unsafe partial class Module
 {
     public static int endingAnimFrames;
     public static int optionLevel;
+    public static sbyte *handFrame = AnsiString("Hand");
 
     // Adds a zeroed node of size bytes (next at +next) at the tail of a list and makes it current.
     public static unsafe byte *ListAdd(void *self, uint size, int next)
@@ -216,21 +217,21 @@ internal unsafe partial class Module
     public static unsafe void ahj(CMatrix *self, int Angle)
     {
         D3DXMATRIX m;
-        D3DXMatrixRotationY(&m, Angle * 3.14159265f / 180f);
+        D3DXMatrixRotationY(&m, Angle * (float)Math.PI / 180f);
         og((D3DXMATRIX*)((byte*)self + 12), &m);
     }
 
     public static unsafe void ahl(CMatrix *self, int Angle)
     {
         D3DXMATRIX m;
-        D3DXMatrixRotationX(&m, Angle * 3.14159265f / 180f);
+        D3DXMatrixRotationX(&m, Angle * (float)Math.PI / 180f);
         og((D3DXMATRIX*)((byte*)self + 12), &m);
     }
 
     public static unsafe void ahn(CMatrix *self, int Angle)
     {
         D3DXMATRIX m;
-        D3DXMatrixRotationZ(&m, Angle * 3.14159265f / 180f);
+        D3DXMatrixRotationZ(&m, Angle * (float)Math.PI / 180f);
         og((D3DXMATRIX*)((byte*)self + 12), &m);
     }
 
@@ -492,7 +493,7 @@ internal unsafe partial class Module
 
         ra(ne(hero, &d), (D3DXVECTOR3*)(e + 76));
         *(float*)((byte*)&d + 4) = 0f;
-        *(int*)(e + 88) = (int)(atan2(*(float*)&d, *(float*)((byte*)&d + 8)) * 180f / 3.14159265f + 360f) % 360;
+        *(int*)(e + 88) = (int)(atan2(*(float*)&d, *(float*)((byte*)&d + 8)) * 180f / (float)Math.PI + 360f) % 360;
         float len = D3DXVec3Length(&d);
         if (len > rj((CObject*)self) * 2f)
         {
@@ -506,9 +507,8 @@ internal unsafe partial class Module
         }
 
         // the model's frames are shared by its type: placed by this enemy's matrix, the hand is its own
-        sbyte *name = stackalloc sbyte[] { 72, 97, 110, 100, 0 };
         rg((CSkinObject*)(e + 444), *(D3DXMATRIX*)(e + 12));
-        ahw((COBB*)(e + 852), *tj((CSkinObject*)(e + 444), &hand, name));
+        ahw((COBB*)(e + 852), *tj((CSkinObject*)(e + 444), &hand, handFrame));
         if (*(int*)(e + 1176) == *(int*)(e + 528) + 1)
         {
             // level with the hand
@@ -533,8 +533,7 @@ internal unsafe partial class Module
     public static unsafe D3DXVECTOR3 *ri(CEnemy *self, D3DXVECTOR3 *result)
     {
         D3DXMATRIX m;
-        sbyte *name = stackalloc sbyte[] { 72, 97, 110, 100, 0 };
-        tj((CSkinObject*)((byte*)self + 444), &m, name);
+        tj((CSkinObject*)((byte*)self + 444), &m, handFrame);
         return (mw(result, ((float*)&m)[12], ((float*)&m)[13], ((float*)&m)[14]));
     }
 
@@ -563,7 +562,7 @@ internal unsafe partial class Module
         *(int*)(s + 540) = Atk;
         *(int*)(s + 544) = 0;
         my(&EndPos, v, &Pos);
-        *(int*)(s + 88) = (int)(atan2(*(float*)v, *(float*)((byte*)v + 8)) * 180f / 3.14159265f);
+        *(int*)(s + 88) = (int)(atan2(*(float*)v, *(float*)((byte*)v + 8)) * 180f / (float)Math.PI);
         ov(D3DXVec3Normalize(v, v), Speed);
         SetObjectBox((CObject*)self, (D3DXVECTOR3*)((byte*)XFile + 16), (D3DXVECTOR3*)((byte*)XFile + 28));
         PlaceObject((CObject*)self);
@@ -606,7 +605,7 @@ internal unsafe partial class Module
         float *r = (float*)(e + 220);
         D3DXMATRIX m;
         D3DXMatrixScaling((D3DXMATRIX*)(e + 12), *(float*)(e + 208), *(float*)(e + 212), *(float*)(e + 216));
-        D3DXMatrixRotationYawPitchRoll(&m, r[1] * 3.14159265f / 180f, r[0] * 3.14159265f / 180f, r[2] * 3.14159265f / 180f);
+        D3DXMatrixRotationYawPitchRoll(&m, r[1] * (float)Math.PI / 180f, r[0] * (float)Math.PI / 180f, r[2] * (float)Math.PI / 180f);
         og((D3DXMATRIX*)(e + 12), &m);
         if (*(bool*)(e + 204))
         {

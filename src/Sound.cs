@@ -36,8 +36,7 @@ internal unsafe partial class Module
 
     public static unsafe int ReadMMIO(HMMIO__ *hmmioIn, _MMCKINFO *pckInRIFF, tWAVEFORMATEX **ppwfxInfo)
     {
-        byte *cb = stackalloc byte[20];
-        _MMCKINFO *ck = (_MMCKINFO*)cb;
+        _MMCKINFO *ck = stackalloc _MMCKINFO[1];
         *ppwfxInfo = null;
         if (0u != mmioDescend(hmmioIn, pckInRIFF, null, 0u))
         {
@@ -104,8 +103,7 @@ internal unsafe partial class Module
 
     public static unsafe bool LoadSound(CSound *self, CDirectSound *ds, sbyte *FileName)
     {
-        byte *wb = stackalloc byte[48];
-        CWaveSoundRead *w = (CWaveSoundRead*)wb;
+        CWaveSoundRead *w = stackalloc CWaveSoundRead[1];
         byte *bd = stackalloc byte[36];
         void *p1 = null, p2 = null;
         uint n1 = 0u, n2 = 0u, rd = 0u;
