@@ -270,9 +270,9 @@ internal unsafe partial class Module
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
     public static extern double acos(double p0);
 
-    public static float atan2f(float _X, float _Y)
+    public static float atan2f(float _Y, float _X)
     {
-        return ((float)(atan2((double)_X, (double)_Y)));
+        return ((float)(atan2((double)_Y, (double)_X)));
     }
 
     public static float sqrtf(float _X)
@@ -3001,12 +3001,12 @@ internal unsafe partial class Module
     public static unsafe bool CompareLength(BBOX *BBoxA, BBOX *BBoxB, D3DXVECTOR3 *Separate, D3DXVECTOR3 *Distance)
     {
         float LengthDistance;
-        float Temp;
-        float LengthBBoxABBoxB;
+        float LengthBBoxB;
+        float LengthBBoxA;
         LengthDistance = fabsf(D3DXVec3Dot(Distance, Separate));
-        LengthBBoxABBoxB = fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 112), Separate) * *(float*)((byte*)BBoxA + 148)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 124), Separate) * *(float*)((byte*)BBoxA + 152)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 136), Separate) * *(float*)((byte*)BBoxA + 156));
-        Temp = fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 112), Separate) * *(float*)((byte*)BBoxB + 148)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 124), Separate) * *(float*)((byte*)BBoxB + 152)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 136), Separate) * *(float*)((byte*)BBoxB + 156));
-        if (LengthDistance > LengthBBoxABBoxB + Temp)
+        LengthBBoxA = fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 112), Separate) * *(float*)((byte*)BBoxA + 148)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 124), Separate) * *(float*)((byte*)BBoxA + 152)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxA + 136), Separate) * *(float*)((byte*)BBoxA + 156));
+        LengthBBoxB = fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 112), Separate) * *(float*)((byte*)BBoxB + 148)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 124), Separate) * *(float*)((byte*)BBoxB + 152)) + fabsf(D3DXVec3Dot((D3DXVECTOR3*)((byte*)BBoxB + 136), Separate) * *(float*)((byte*)BBoxB + 156));
+        if (LengthDistance > LengthBBoxA + LengthBBoxB)
         {
             return (false);
         }
