@@ -408,15 +408,15 @@ internal unsafe partial class Module
 
     public static unsafe bool nm(CEnemys *self, int Num)
     {
-        oc((EnemyList*)self);
-        while (oe((EnemyList*)self) != null)
+        ListBegin((EnemyList*)self);
+        while (ListCurrent((EnemyList*)self) != null)
         {
             if (Num == nl(*(CEnemy**)((byte*)self + 8)))
             {
                 return (true);
             }
 
-            od((EnemyList*)self);
+            ListNext((EnemyList*)self);
         }
 
         return (false);
@@ -532,12 +532,12 @@ internal unsafe partial class Module
         *(int*)((byte*)self + 820) = 30;
     }
 
-    public static unsafe void oc(EnemyList *self)
+    public static unsafe void ListBegin(EnemyList *self)
     {
         *(CEnemy**)((byte*)self + 8) = *(CEnemy**)self;
     }
 
-    public static unsafe CEnemy *oe(EnemyList *self)
+    public static unsafe CEnemy *ListCurrent(EnemyList *self)
     {
         return (*(CEnemy**)((byte*)self + 8));
     }
@@ -681,7 +681,7 @@ internal unsafe partial class Module
 
     public static unsafe void pe(CEfects *self, CTexture *Tex, int MaxW, int MaxH, int W, int H, int WAni, int HAni, D3DXVECTOR3 Pos, int Type)
     {
-        pr((EfectList*)self);
+        ListAdd((EfectList*)self);
         oj(*(CEfect**)((byte*)self + 8), Tex, MaxW, MaxH, W, H, WAni, HAni, Pos, Type, true);
     }
 
@@ -724,21 +724,21 @@ internal unsafe partial class Module
 
     public static unsafe void pl(CShots *self, int Type, D3DXVECTOR3 Pos, D3DXVECTOR3 EndPos, int ShotType, int Atk, float Size)
     {
-        ps((ShotList*)self);
+        ListAdd((ShotList*)self);
         pi(*(CShot**)((byte*)self + 8), (CXFile*)((byte*)self + 16), Atk, RAND(10, 13) / 10f, Pos, EndPos, ShotType);
     }
 
     public static unsafe void pm(CShots *self, CStage *stage)
     {
-        po((ShotList*)self);
-        while (pq((ShotList*)self) != null)
+        ListBegin((ShotList*)self);
+        while (ListCurrent((ShotList*)self) != null)
         {
             if (pk(*(CShot**)((byte*)self + 8), stage))
             {
                 ph(self);
             }
 
-            pp((ShotList*)self);
+            ListNext((ShotList*)self);
         }
     }
 
@@ -747,12 +747,12 @@ internal unsafe partial class Module
         pj(*(CShot**)((byte*)self + 8));
     }
 
-    public static unsafe void po(ShotList *self)
+    public static unsafe void ListBegin(ShotList *self)
     {
         *(CShot**)((byte*)self + 8) = *(CShot**)self;
     }
 
-    public static unsafe CShot *pq(ShotList *self)
+    public static unsafe CShot *ListCurrent(ShotList *self)
     {
         return (*(CShot**)((byte*)self + 8));
     }
@@ -998,7 +998,7 @@ internal unsafe partial class Module
 
     public static unsafe void sg(CEnemys *self, int EnemyType, int Number, D3DXVECTOR3 Pos)
     {
-        sk((EnemyList*)self);
+        ListAdd((EnemyList*)self);
         rl(*(CEnemy**)((byte*)self + 8), (CSkinXFile*)((byte*)self + 12 + EnemyType * 28), EnemyType, Number, Pos);
         sc(*(CEnemy**)((byte*)self + 8), *(CChara**)((byte*)self + 860));
         sd(*(CEnemy**)((byte*)self + 8), *(CShots**)((byte*)self + 852));
@@ -1007,11 +1007,11 @@ internal unsafe partial class Module
 
     public static unsafe void sh(CEnemys *self, bool bPause)
     {
-        oc((EnemyList*)self);
-        while (oe((EnemyList*)self) != null)
+        ListBegin((EnemyList*)self);
+        while (ListCurrent((EnemyList*)self) != null)
         {
             rm(*(CEnemy**)((byte*)self + 8), bPause);
-            od((EnemyList*)self);
+            ListNext((EnemyList*)self);
         }
     }
 
@@ -1022,10 +1022,10 @@ internal unsafe partial class Module
 
     public static unsafe void sj(CEnemys *self)
     {
-        oc((EnemyList*)self);
-        while (oe((EnemyList*)self) != null)
+        ListBegin((EnemyList*)self);
+        while (ListCurrent((EnemyList*)self) != null)
         {
-            od((EnemyList*)self);
+            ListNext((EnemyList*)self);
         }
 
         int i;
@@ -1034,7 +1034,7 @@ internal unsafe partial class Module
             rx((CSkinXFile*)((byte*)self + 12 + i * 28));
         }
 
-        sl((EnemyList*)self);
+        ListClear((EnemyList*)self);
     }
 
     public static unsafe void *sm(CEnemy *self, uint flags)
@@ -1175,7 +1175,7 @@ internal unsafe partial class Module
 
     public static unsafe void ua(CEfects *self, CTexture *Tex, int MaxW, int MaxH, int W1, int H1, int W2, int H2, D3DXVECTOR3 Pos, int Type)
     {
-        pr((EfectList*)self);
+        ListAdd((EfectList*)self);
         ok(*(CEfect**)((byte*)self + 8), Tex, MaxW, MaxH, W1, H1, W2, H2, Pos, Type, true);
     }
 
@@ -1186,7 +1186,7 @@ internal unsafe partial class Module
 
     public static unsafe void ud(CEfects *self)
     {
-        aar((EfectList*)self);
+        ListClear((EfectList*)self);
     }
 
     public static unsafe void ue(CEfects *self, D3DXMATRIX Mat)
@@ -1293,14 +1293,14 @@ internal unsafe partial class Module
         ajg((CXFile*)((byte*)self + 16));
         ajb((CTexture*)((byte*)self + 56));
         ajb((CTexture*)((byte*)self + 100));
-        po((ShotList*)self);
-        while (pq((ShotList*)self) != null)
+        ListBegin((ShotList*)self);
+        while (ListCurrent((ShotList*)self) != null)
         {
             ur(*(CShot**)((byte*)self + 8));
-            pp((ShotList*)self);
+            ListNext((ShotList*)self);
         }
 
-        aas((ShotList*)self);
+        ListClear((ShotList*)self);
     }
 
     public static unsafe void uw(CShots *self, CEfects *ef)
@@ -1811,7 +1811,7 @@ internal unsafe partial class Module
 
     public static unsafe void xq(CEnemys *self)
     {
-        aau((EnemyList*)self, *(CEnemy**)((byte*)self + 8));
+        ListRemove((EnemyList*)self, *(CEnemy**)((byte*)self + 8));
     }
 
     public static unsafe void xr(CEnemys *self, float Height)
@@ -1901,15 +1901,15 @@ internal unsafe partial class Module
 
     public static unsafe bool ye(CEnemys *self)
     {
-        oc((EnemyList*)self);
-        while (oe((EnemyList*)self) != null)
+        ListBegin((EnemyList*)self);
+        while (ListCurrent((EnemyList*)self) != null)
         {
             if (xf(*(CEnemy**)((byte*)self + 8)) >= 20)
             {
                 return (true);
             }
 
-            od((EnemyList*)self);
+            ListNext((EnemyList*)self);
         }
 
         return (false);
@@ -1922,17 +1922,17 @@ internal unsafe partial class Module
 
     public static unsafe void yg(CThings *self, D3DXVECTOR3 Pos)
     {
-        aav((ThingList*)self);
+        ListAdd((ThingList*)self);
         qb(*(CThing**)((byte*)self + 8), Pos);
     }
 
     public static unsafe void yh(CThings *self, D3DXMATRIX Bill)
     {
-        aai((ThingList*)self);
-        while (aak((ThingList*)self) != null)
+        ListBegin((ThingList*)self);
+        while (ListCurrent((ThingList*)self) != null)
         {
             qc(*(CThing**)((byte*)self + 8), Bill);
-            aaj((ThingList*)self);
+            ListNext((ThingList*)self);
         }
     }
 
@@ -1943,7 +1943,7 @@ internal unsafe partial class Module
 
     public static unsafe void yj(CThings *self)
     {
-        aaw((ThingList*)self);
+        ListClear((ThingList*)self);
     }
 
     public static unsafe D3DXVECTOR3 *yk(CThings *self, D3DXVECTOR3 *result)
@@ -1955,11 +1955,11 @@ internal unsafe partial class Module
     public static unsafe int yl(CThings *self)
     {
         int ret = 0;
-        aai((ThingList*)self);
-        while (aak((ThingList*)self) != null)
+        ListBegin((ThingList*)self);
+        while (ListCurrent((ThingList*)self) != null)
         {
             ret += 1;
-            aaj((ThingList*)self);
+            ListNext((ThingList*)self);
         }
 
         return (ret);
@@ -1997,14 +1997,14 @@ internal unsafe partial class Module
 
     public static unsafe void yu(CItems *self, CTexture *Tex, D3DXVECTOR3 Pos, int Hp, int Atk, int Def, float Spd, int Time, int Num)
     {
-        aax((ItemList*)self);
+        ListAdd((ItemList*)self);
         oq(*(CItem**)((byte*)self + 8), Tex, Pos, Num);
         ot(*(CItem**)((byte*)self + 8), Hp, Atk, Def, Spd, Time);
     }
 
     public static unsafe void yu(CItems *self, CXFile *cx, D3DXVECTOR3 Pos, int Atk, int Num)
     {
-        aax((ItemList*)self);
+        ListAdd((ItemList*)self);
         oq(*(CItem**)((byte*)self + 8), cx, Pos, Num);
         ot(*(CItem**)((byte*)self + 8), 0, Atk, 0, 0f, 0);
     }
@@ -2016,12 +2016,12 @@ internal unsafe partial class Module
 
     public static unsafe void yw(CItems *self)
     {
-        aaz((ItemList*)self);
+        ListClear((ItemList*)self);
     }
 
     public static unsafe void yx(CItems *self)
     {
-        aay((ItemList*)self, *(CItem**)((byte*)self + 8));
+        ListRemove((ItemList*)self, *(CItem**)((byte*)self + 8));
     }
 
     public static unsafe int yy(CItems *self)
@@ -2067,12 +2067,12 @@ internal unsafe partial class Module
 
     public static unsafe void zm(CItems *self)
     {
-        aal((ItemList*)self);
+        ListDestroy((ItemList*)self);
     }
 
     public static unsafe void zn(CThings *self)
     {
-        aah((ThingList*)self);
+        ListDestroy((ThingList*)self);
     }
 
     public static unsafe void *zq(CGameScene *self, uint flags)
@@ -2113,67 +2113,67 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void aaa(PointSpriteList *self)
+    public static unsafe void ListDestroy(PointSpriteList *self)
     {
-        aap(self);
+        ListClear(self);
     }
 
-    public static unsafe void aab(EfectList *self)
+    public static unsafe void ListDestroy(EfectList *self)
     {
-        aar(self);
+        ListClear(self);
     }
 
-    public static unsafe void aac(EfectList *self)
+    public static unsafe void ListBegin(EfectList *self)
     {
         *(CEfect**)((byte*)self + 8) = *(CEfect**)self;
     }
 
-    public static unsafe CEfect *aae(EfectList *self)
+    public static unsafe CEfect *ListCurrent(EfectList *self)
     {
         return (*(CEfect**)((byte*)self + 8));
     }
 
-    public static unsafe void aaf(ShotList *self)
+    public static unsafe void ListDestroy(ShotList *self)
     {
-        aas(self);
+        ListClear(self);
     }
 
-    public static unsafe void aag(EnemyList *self)
+    public static unsafe void ListDestroy(EnemyList *self)
     {
-        sl(self);
+        ListClear(self);
     }
 
-    public static unsafe void aah(ThingList *self)
+    public static unsafe void ListDestroy(ThingList *self)
     {
-        aaw(self);
+        ListClear(self);
     }
 
-    public static unsafe void aai(ThingList *self)
+    public static unsafe void ListBegin(ThingList *self)
     {
         *(CThing**)((byte*)self + 8) = *(CThing**)self;
     }
 
-    public static unsafe CThing *aak(ThingList *self)
+    public static unsafe CThing *ListCurrent(ThingList *self)
     {
         return (*(CThing**)((byte*)self + 8));
     }
 
-    public static unsafe void aal(ItemList *self)
+    public static unsafe void ListDestroy(ItemList *self)
     {
-        aaz(self);
+        ListClear(self);
     }
 
-    public static unsafe void aam(ItemList *self)
+    public static unsafe void ListBegin(ItemList *self)
     {
         *(CItem**)((byte*)self + 8) = *(CItem**)self;
     }
 
-    public static unsafe CItem *aao(ItemList *self)
+    public static unsafe CItem *ListCurrent(ItemList *self)
     {
         return (*(CItem**)((byte*)self + 8));
     }
 
-    public static unsafe int aat(ShotList *self)
+    public static unsafe int ListCount(ShotList *self)
     {
         int ret = 0;
         CShot *lpcTemp = *(CShot**)self;
@@ -2421,25 +2421,25 @@ internal unsafe partial class Module
 
     public static unsafe CEfects *acr(CEfects *self)
     {
-        adg((EfectList*)self);
+        ListInit((EfectList*)self);
         return (self);
     }
 
     public static unsafe CItems *acs(CItems *self)
     {
-        adk((ItemList*)self);
+        ListInit((ItemList*)self);
         return (self);
     }
 
     public static unsafe CPointSprites *act(CPointSprites *self)
     {
-        adf((PointSpriteList*)self);
+        ListInit((PointSpriteList*)self);
         return (self);
     }
 
     public static unsafe CThings *acu(CThings *self)
     {
-        adj((ThingList*)self);
+        ListInit((ThingList*)self);
         return (self);
     }
 
@@ -2466,7 +2466,7 @@ internal unsafe partial class Module
         agx((CSound*)((byte*)self + 17000));
     }
 
-    public static unsafe PointSpriteList *adf(PointSpriteList *self)
+    public static unsafe PointSpriteList *ListInit(PointSpriteList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2474,7 +2474,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe EfectList *adg(EfectList *self)
+    public static unsafe EfectList *ListInit(EfectList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2482,7 +2482,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe ShotList *adh(ShotList *self)
+    public static unsafe ShotList *ListInit(ShotList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2490,7 +2490,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe EnemyList *adi(EnemyList *self)
+    public static unsafe EnemyList *ListInit(EnemyList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2498,7 +2498,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe ThingList *adj(ThingList *self)
+    public static unsafe ThingList *ListInit(ThingList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -2506,7 +2506,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe ItemList *adk(ItemList *self)
+    public static unsafe ItemList *ListInit(ItemList *self)
     {
         *(int*)((byte*)self + 8) = 0;
         *(int*)self = 0;
@@ -3034,47 +3034,47 @@ internal unsafe partial class Module
 
     public static unsafe void aie(CPointSprites *self, CTexture *lpTex, D3DXVECTOR3 Position, D3DXVECTOR3 EndPos, float Size, float Speed)
     {
-        ail((PointSpriteList*)self);
+        ListAdd((PointSpriteList*)self);
         aib(*(CPointSprite**)((byte*)self + 8), lpTex, Position, EndPos, Size, Speed);
     }
 
     public static unsafe void aif(CPointSprites *self)
     {
-        aii((PointSpriteList*)self);
-        while (aik((PointSpriteList*)self) != null)
+        ListBegin((PointSpriteList*)self);
+        while (ListCurrent((PointSpriteList*)self) != null)
         {
             aic(*(CPointSprite**)((byte*)self + 8));
-            aij((PointSpriteList*)self);
+            ListNext((PointSpriteList*)self);
         }
     }
 
     public static unsafe void aig(CPointSprites *self)
     {
-        aii((PointSpriteList*)self);
-        while (aik((PointSpriteList*)self) != null)
+        ListBegin((PointSpriteList*)self);
+        while (ListCurrent((PointSpriteList*)self) != null)
         {
             if (aid(*(CPointSprite**)((byte*)self + 8)))
             {
-                aim((PointSpriteList*)self, *(CPointSprite**)((byte*)self + 8));
+                ListRemove((PointSpriteList*)self, *(CPointSprite**)((byte*)self + 8));
             }
             else
             {
-                aij((PointSpriteList*)self);
+                ListNext((PointSpriteList*)self);
             }
         }
     }
 
     public static unsafe void aih(CPointSprites *self)
     {
-        aap((PointSpriteList*)self);
+        ListClear((PointSpriteList*)self);
     }
 
-    public static unsafe void aii(PointSpriteList *self)
+    public static unsafe void ListBegin(PointSpriteList *self)
     {
         *(CPointSprite**)((byte*)self + 8) = *(CPointSprite**)self;
     }
 
-    public static unsafe CPointSprite *aik(PointSpriteList *self)
+    public static unsafe CPointSprite *ListCurrent(PointSpriteList *self)
     {
         return (*(CPointSprite**)((byte*)self + 8));
     }

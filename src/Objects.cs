@@ -10,7 +10,7 @@ internal unsafe partial class Module
     public static sbyte *handFrame = AnsiString("Hand");
 
     // Adds a zeroed node of size bytes (next at +next) at the tail of a list and makes it current.
-    public static unsafe byte *ListAdd(void *self, uint size, int next)
+    public static unsafe byte *AddNode(void *self, uint size, int next)
     {
         byte *node = (byte*)@new(size);
         if (*(byte**)self == null)
@@ -28,7 +28,7 @@ internal unsafe partial class Module
     }
 
     // Unlinks node from a list; returns the node before it (null at the head).
-    public static unsafe byte *ListUnlink(void *self, void *node, int next)
+    public static unsafe byte *UnlinkNode(void *self, void *node, int next)
     {
         byte *prev = null;
         byte *p = *(byte**)self;
@@ -56,7 +56,7 @@ internal unsafe partial class Module
     }
 
     // Ends every node of a list (next pointer at +next) through its deleting destructor.
-    public static unsafe void ListDeleteAll(void *self, int next, delegate*<void*, uint, void*> del)
+    public static unsafe void DeleteNodes(void *self, int next, delegate*<void*, uint, void*> del)
     {
         byte *p = *(byte**)self;
         while (p != null)
@@ -67,125 +67,125 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void od(EnemyList *self)
+    public static unsafe void ListNext(EnemyList *self)
     {
         *(CEnemy**)((byte*)self + 8) = *(CEnemy**)((byte*)*(CEnemy**)((byte*)self + 8) + 1240);
     }
 
-    public static unsafe void pp(ShotList *self)
+    public static unsafe void ListNext(ShotList *self)
     {
         CShot *cur = *(CShot**)((byte*)self + 8);
         // null when ph removed the head: the next node is then the head
         *(CShot**)((byte*)self + 8) = cur == null ? *(CShot**)self : *(CShot**)((byte*)cur + 560);
     }
 
-    public static unsafe void aaj(ThingList *self)
+    public static unsafe void ListNext(ThingList *self)
     {
         *(CThing**)((byte*)self + 8) = *(CThing**)((byte*)*(CThing**)((byte*)self + 8) + 436);
     }
 
-    public static unsafe void aij(PointSpriteList *self)
+    public static unsafe void ListNext(PointSpriteList *self)
     {
         *(CPointSprite**)((byte*)self + 8) = *(CPointSprite**)((byte*)*(CPointSprite**)((byte*)self + 8) + 124);
     }
 
-    public static unsafe void ail(PointSpriteList *self)
+    public static unsafe void ListAdd(PointSpriteList *self)
     {
-        aia((CPointSprite*)ListAdd(self, 128u, 124));
+        aia((CPointSprite*)AddNode(self, 128u, 124));
     }
 
-    public static unsafe void pr(EfectList *self)
+    public static unsafe void ListAdd(EfectList *self)
     {
-        ow((CMatrix*)ListAdd(self, 236u, 232));
+        ow((CMatrix*)AddNode(self, 236u, 232));
     }
 
-    public static unsafe void ps(ShotList *self)
+    public static unsafe void ListAdd(ShotList *self)
     {
-        ow((CMatrix*)ListAdd(self, 564u, 560));
+        ow((CMatrix*)AddNode(self, 564u, 560));
     }
 
-    public static unsafe void sk(EnemyList *self)
+    public static unsafe void ListAdd(EnemyList *self)
     {
-        ow((CMatrix*)ListAdd(self, 1244u, 1240));
+        ow((CMatrix*)AddNode(self, 1244u, 1240));
     }
 
-    public static unsafe void aav(ThingList *self)
+    public static unsafe void ListAdd(ThingList *self)
     {
-        ow((CMatrix*)ListAdd(self, 440u, 436));
+        ow((CMatrix*)AddNode(self, 440u, 436));
     }
 
-    public static unsafe void aax(ItemList *self)
+    public static unsafe void ListAdd(ItemList *self)
     {
-        ow((CMatrix*)ListAdd(self, 576u, 572));
+        ow((CMatrix*)AddNode(self, 576u, 572));
     }
 
-    // aim, aau, aay: the node after the removed one becomes current (a loop steps only when it keeps a node).
-    public static unsafe void aim(PointSpriteList *self, CPointSprite *node)
+    // ListRemove: the node after the removed one becomes current (a loop steps only when it keeps a node).
+    public static unsafe void ListRemove(PointSpriteList *self, CPointSprite *node)
     {
         CPointSprite *next = *(CPointSprite**)((byte*)node + 124);
-        ListUnlink(self, node, 124);
+        UnlinkNode(self, node, 124);
         DeletePointSprite(node, 1u);
         *(CPointSprite**)((byte*)self + 8) = next;
     }
 
-    public static unsafe void aau(EnemyList *self, CEnemy *node)
+    public static unsafe void ListRemove(EnemyList *self, CEnemy *node)
     {
         CEnemy *next = *(CEnemy**)((byte*)node + 1240);
-        ListUnlink(self, node, 1240);
+        UnlinkNode(self, node, 1240);
         sm(node, 1u);
         *(CEnemy**)((byte*)self + 8) = next;
     }
 
-    public static unsafe void aay(ItemList *self, CItem *node)
+    public static unsafe void ListRemove(ItemList *self, CItem *node)
     {
         CItem *next = *(CItem**)((byte*)node + 572);
-        ListUnlink(self, node, 572);
+        UnlinkNode(self, node, 572);
         abc(node, 1u);
         *(CItem**)((byte*)self + 8) = next;
     }
 
-    // Removes the current shot; the one before it becomes current, so that pp lands on the one after.
+    // Removes the current shot; the one before it becomes current, so that ListNext lands on the one after.
     public static unsafe void ph(CShots *self)
     {
         CShot *node = *(CShot**)((byte*)self + 8);
-        *(CShot**)((byte*)self + 8) = (CShot*)ListUnlink(self, node, 560);
+        *(CShot**)((byte*)self + 8) = (CShot*)UnlinkNode(self, node, 560);
         pu(node, 1u);
     }
 
-    public static unsafe void aap(PointSpriteList *self)
+    public static unsafe void ListClear(PointSpriteList *self)
     {
-        ListDeleteAll(self, 124, (delegate*<void*, uint, void*>)(delegate*<CPointSprite*, uint, void*>)&DeletePointSprite);
-        adf(self);
+        DeleteNodes(self, 124, (delegate*<void*, uint, void*>)(delegate*<CPointSprite*, uint, void*>)&DeletePointSprite);
+        ListInit(self);
     }
 
-    public static unsafe void aar(EfectList *self)
+    public static unsafe void ListClear(EfectList *self)
     {
-        ListDeleteAll(self, 232, (delegate*<void*, uint, void*>)(delegate*<CEfect*, uint, void*>)&DeleteEfect);
-        adg(self);
+        DeleteNodes(self, 232, (delegate*<void*, uint, void*>)(delegate*<CEfect*, uint, void*>)&DeleteEfect);
+        ListInit(self);
     }
 
-    public static unsafe void aas(ShotList *self)
+    public static unsafe void ListClear(ShotList *self)
     {
-        ListDeleteAll(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&pu);
-        adh(self);
+        DeleteNodes(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&pu);
+        ListInit(self);
     }
 
-    public static unsafe void sl(EnemyList *self)
+    public static unsafe void ListClear(EnemyList *self)
     {
-        ListDeleteAll(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&sm);
-        adi(self);
+        DeleteNodes(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&sm);
+        ListInit(self);
     }
 
-    public static unsafe void aaw(ThingList *self)
+    public static unsafe void ListClear(ThingList *self)
     {
-        ListDeleteAll(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&abb);
-        adj(self);
+        DeleteNodes(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&abb);
+        ListInit(self);
     }
 
-    public static unsafe void aaz(ItemList *self)
+    public static unsafe void ListClear(ItemList *self)
     {
-        ListDeleteAll(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&abc);
-        adk(self);
+        DeleteNodes(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&abc);
+        ListInit(self);
     }
 
     public static unsafe void *DeleteEfect(CEfect *self, uint flags)

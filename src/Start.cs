@@ -458,7 +458,7 @@ internal unsafe partial class Module
             wt(sw, i, (CXFile*)(g + 16236), (CTexture*)((byte*)sw + 8288));
         }
 
-        adi((EnemyList*)en);
+        ListInit((EnemyList*)en);
         for (i = 0; i < 30; ++i)
         {
             acj((CSkinXFile*)((byte*)en + 12 + i * 28));
@@ -468,7 +468,7 @@ internal unsafe partial class Module
         xs(en, ch);
         xt(en, ss);
         *(CEfects**)((byte*)en + 856) = ef;
-        adh((ShotList*)ss);
+        ListInit((ShotList*)ss);
         uw(ss, ef);
         LoadModels((CXFile*)((byte*)ss + 16), 1, shotModel);
         LoadTextures((CTexture*)((byte*)ss + 56), 2);
@@ -493,7 +493,7 @@ internal unsafe partial class Module
             if (chip[1800 + i] == 1)
             {
                 yg(th, p);
-                *(CTexture**)((byte*)aak((ThingList*)th) + 432) = (CTexture*)(g + 16676);
+                *(CTexture**)((byte*)ListCurrent((ThingList*)th) + 432) = (CTexture*)(g + 16676);
             }
             else if (chip[1800 + i] == 2)
             {
@@ -602,8 +602,8 @@ internal unsafe partial class Module
 
         PlaceCamera(st, &p, &bill);
         sh(en, false);
-        oc((EnemyList*)en);
-        while (oe((EnemyList*)en) != null)
+        ListBegin((EnemyList*)en);
+        while (ListCurrent((EnemyList*)en) != null)
         {
             xr(en, py(st, *no(en, &q)));
             si(en, false);
@@ -635,13 +635,13 @@ internal unsafe partial class Module
             }
             else
             {
-                od((EnemyList*)en);
+                ListNext((EnemyList*)en);
             }
         }
 
         pm(ss, st);
-        po((ShotList*)ss);
-        while (pq((ShotList*)ss) != null)
+        ListBegin((ShotList*)ss);
+        while (ListCurrent((ShotList*)ss) != null)
         {
             pn(ss);
             if (BoxesHit(uy(ss, &a), ts((CObject*)ch, &b)))
@@ -650,23 +650,23 @@ internal unsafe partial class Module
                 ph(ss);
             }
 
-            pp((ShotList*)ss);
+            ListNext((ShotList*)ss);
         }
 
         aig(ps);
         aif(ps);
-        if (aae((EfectList*)ef) != null)
+        if (ListCurrent((EfectList*)ef) != null)
         {
-            if (om(aae((EfectList*)ef)))
+            if (om(ListCurrent((EfectList*)ef)))
             {
-                op(aae((EfectList*)ef));
+                op(ListCurrent((EfectList*)ef));
             }
 
             ub(ef);
         }
 
-        aam((ItemList*)it);
-        while (aao((ItemList*)it) != null)
+        ListBegin((ItemList*)it);
+        while (ListCurrent((ItemList*)it) != null)
         {
             yv(it, bill);
             if (D3DXVec3Length(my(zf(it, &q), &q, &p)) < 10f)
@@ -689,7 +689,7 @@ internal unsafe partial class Module
             }
             else
             {
-                *(CItem**)((byte*)it + 8) = *(CItem**)((byte*)aao((ItemList*)it) + 572);
+                *(CItem**)((byte*)it + 8) = *(CItem**)((byte*)ListCurrent((ItemList*)it) + 572);
             }
         }
 

@@ -23,7 +23,7 @@ public unsafe class ObjectsTests
         return (x);
     }
 
-    static CShots *Shots() { var ss = Module.adh((ShotList*)Module.@new(144)); *(CXFile*)((byte*)ss + 16) = *Model(0.5f); return (CShots*)ss; }
+    static CShots *Shots() { var ss = Module.ListInit((ShotList*)Module.@new(144)); *(CXFile*)((byte*)ss + 16) = *Model(0.5f); return (CShots*)ss; }
 
     static void Skin(CSkinXFile *s, string file)
     {
@@ -144,20 +144,20 @@ public unsafe class ObjectsTests
         for (int f = 0; f < 160; ++f)
         {
             Module.sh(en, false);
-            Module.oc((EnemyList*)en);
+            Module.ListBegin((EnemyList*)en);
             Module.si(en, false);
             blow |= Module.xy(en, 0);
         }
 
         D3DXVECTOR3 p;
-        Assert.AreEqual(new object[] { true, 1 }, new object[] { blow, Module.aat((ShotList*)ss) });
+        Assert.AreEqual(new object[] { true, 1 }, new object[] { blow, Module.ListCount((ShotList*)ss) });
         Assert.AreEqual(3f, Module.nn(en, V(100, 0, 100)), 0.06);
         Assert.That(F(Module.yc(en, &p), 4), Is.InRange(1f, 2f));
         Module.xp(en, 30);
         Module.xo(en, V(0, 0, 5));
         for (int f = 0; f < 45; ++f) Module.sh(en, false);
-        Module.oc((EnemyList*)en);
-        Assert.AreEqual(new object[] { true, 70, false }, new object[] { Module.xz(en), Module.xg(Module.oe((EnemyList*)en)), Module.ya(en) });
+        Module.ListBegin((EnemyList*)en);
+        Assert.AreEqual(new object[] { true, 70, false }, new object[] { Module.xz(en), Module.xg(Module.ListCurrent((EnemyList*)en)), Module.ya(en) });
         Assert.AreEqual(8f, Module.nn(en, V(100, 0, 100)), 0.06);
         Module.xp(en, 70);
         bool dead = Module.ya(en);
@@ -180,7 +180,7 @@ public unsafe class ObjectsTests
         for (int f = 1; f <= 501; ++f)
         {
             Module.pm(ss, st);
-            while (ends.Count < 3 - Module.aat((ShotList*)ss)) ends.Add(f);
+            while (ends.Count < 3 - Module.ListCount((ShotList*)ss)) ends.Add(f);
         }
 
         Assert.That(ends[0] < 7 && ends[1] >= 100 && ends[1] <= 121 && ends[2] == 501, string.Join(",", ends));
@@ -203,7 +203,7 @@ public unsafe class ObjectsTests
     {
         var ef = Module.acr((CEfects*)Module.@new(12));
         Module.pe(ef, null, 64, 64, 32, 32, 2, 2, V(1, 2, 3), 7);
-        var e = Module.aae((EfectList*)ef);
+        var e = Module.ListCurrent((EfectList*)ef);
         int f = 1;
         for (; !Module.om(e); ++f) { }
         Module.ug(ef, 255, 100);
@@ -214,7 +214,7 @@ public unsafe class ObjectsTests
         Module.yu(it, (CTexture*)null, V(1, 0, 1), 100, 10, 10, 0.1f, 300, 0);
         Module.yu(it, Model(1), V(2, 0, 2), 50, 1);
         Module.yx(it);
-        Module.aam((ItemList*)it);
+        Module.ListBegin((ItemList*)it);
         D3DXVECTOR3 p;
         Assert.AreEqual(new[] { 0f, 1f }, new[] { Module.yy(it), F(Module.zf(it, &p), 0) });
         Module.yw(it);
@@ -262,7 +262,7 @@ public unsafe class ObjectsTests
         Assert.AreEqual(new[] { 350, 0, 80, 350, 20, 1 }, new[] { Module.tr((CObject*)ch), t, plus, roll, Module.aff(sw, 250, 270, &t2), t2 });
     }
 
-    // removal at head, middle and tail by aig (aim, else aij) and pm (ph, then pp); tail kept right
+    // removal at head, middle and tail by aig (ListRemove, else ListNext) and pm (ph, then ListNext); tail kept right
     [Test]
     public void ListRemoval()
     {

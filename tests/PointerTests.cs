@@ -10,11 +10,11 @@ public unsafe class PointerTests
     {
         Assert.AreEqual(4, sizeof(void*));
         var list = (ShotList*)Module.@new(12);
-        Module.adh(list);
-        Module.ps(list);
-        Module.ps(list);
-        Assert.AreEqual(2, Module.aat(list));
-        Module.aas(list);
+        Module.ListInit(list);
+        Module.ListAdd(list);
+        Module.ListAdd(list);
+        Assert.AreEqual(2, Module.ListCount(list));
+        Module.ListClear(list);
         Module.delete(list);
     }
 }
