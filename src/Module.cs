@@ -667,7 +667,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void oz(COBB *self)
+    public static unsafe void DestroyOBB(COBB *self)
     {
         ahx(self);
     }
@@ -685,9 +685,9 @@ internal unsafe partial class Module
         oj(*(CEfect**)((byte*)self + 8), Tex, MaxW, MaxH, W, H, WAni, HAni, Pos, Type, true);
     }
 
-    public static unsafe void pg(CObject *self)
+    public static unsafe void DestroyObject(CObject *self)
     {
-        oz((COBB*)((byte*)self + 108));
+        DestroyOBB((COBB*)((byte*)self + 108));
     }
 
     public static unsafe bool pk(CShot *self, CStage *stage)
@@ -757,9 +757,9 @@ internal unsafe partial class Module
         return (*(CShot**)((byte*)self + 8));
     }
 
-    public static unsafe void *pu(CShot *self, uint flags)
+    public static unsafe void *DeleteShot(CShot *self, uint flags)
     {
-        pv(self);
+        DestroyShot(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -768,9 +768,9 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void pv(CShot *self)
+    public static unsafe void DestroyShot(CShot *self)
     {
-        pg((CObject*)self);
+        DestroyObject((CObject*)self);
     }
 
     public static unsafe void pz(CStage *self)
@@ -1037,9 +1037,9 @@ internal unsafe partial class Module
         ListClear((EnemyList*)self);
     }
 
-    public static unsafe void *sm(CEnemy *self, uint flags)
+    public static unsafe void *DeleteEnemy(CEnemy *self, uint flags)
     {
-        sn(self);
+        DestroyEnemy(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -1053,9 +1053,9 @@ internal unsafe partial class Module
         *(int*)((byte*)self + 88) = (int)Color;
     }
 
-    public static unsafe void *st(CEndingScene *self, uint flags)
+    public static unsafe void *DeleteEndingScene(CEndingScene *self, uint flags)
     {
-        sq(self);
+        DestroyEndingScene(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -1084,7 +1084,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void sw(CEndingScene *self)
+    public static unsafe void ReleaseEndingScene(CEndingScene *self)
     {
         ajb((CTexture*)((byte*)self + 4));
         ajb((CTexture*)((byte*)self + 92));
@@ -2075,9 +2075,9 @@ internal unsafe partial class Module
         ListDestroy((ThingList*)self);
     }
 
-    public static unsafe void *zq(CGameScene *self, uint flags)
+    public static unsafe void *DeleteGameScene(CGameScene *self, uint flags)
     {
-        zj(self);
+        DestroyGameScene(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2086,7 +2086,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void zt(CGameScene *self)
+    public static unsafe void ReleaseGameScene(CGameScene *self)
     {
         uk((CStage*)((byte*)self + 9256));
         ve((CChara*)((byte*)self + 4));
@@ -2186,9 +2186,9 @@ internal unsafe partial class Module
         return (ret);
     }
 
-    public static unsafe void *abb(CThing *self, uint flags)
+    public static unsafe void *DeleteThing(CThing *self, uint flags)
     {
-        abd(self);
+        DestroyThing(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2197,9 +2197,9 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void *abc(CItem *self, uint flags)
+    public static unsafe void *DeleteItem(CItem *self, uint flags)
     {
-        abe(self);
+        DestroyItem(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2208,19 +2208,19 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void abd(CThing *self)
+    public static unsafe void DestroyThing(CThing *self)
     {
-        pg((CObject*)self);
+        DestroyObject((CObject*)self);
     }
 
-    public static unsafe void abe(CItem *self)
+    public static unsafe void DestroyItem(CItem *self)
     {
-        pg((CObject*)self);
+        DestroyObject((CObject*)self);
     }
 
-    public static unsafe void abf(COptionScene *self)
+    public static unsafe void DestroyOptionScene(COptionScene *self)
     {
-        abj(self);
+        ReleaseOptionScene(self);
     }
 
     public static unsafe int abg(COptionScene *self)
@@ -2229,9 +2229,9 @@ internal unsafe partial class Module
         return (0);
     }
 
-    public static unsafe void *abi(COptionScene *self, uint flags)
+    public static unsafe void *DeleteOptionScene(COptionScene *self, uint flags)
     {
-        abf(self);
+        DestroyOptionScene(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2240,7 +2240,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void abj(COptionScene *self)
+    public static unsafe void ReleaseOptionScene(COptionScene *self)
     {
     }
 
@@ -2265,9 +2265,9 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void *abt(CStageEditScene *self, uint flags)
+    public static unsafe void *DeleteStageEditScene(CStageEditScene *self, uint flags)
     {
-        abr(self);
+        DestroyStageEditScene(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2276,7 +2276,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void abz(CStageEditScene *self)
+    public static unsafe void ReleaseStageEditScene(CStageEditScene *self)
     {
         ajb((CTexture*)((byte*)self + 29160));
         ajb((CTexture*)((byte*)self + 29204));
@@ -2443,9 +2443,9 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void *acz(CStageSelectScene *self, uint flags)
+    public static unsafe void *DeleteStageSelectScene(CStageSelectScene *self, uint flags)
     {
-        acv(self);
+        DestroyStageSelectScene(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2454,7 +2454,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void adc(CStageSelectScene *self)
+    public static unsafe void ReleaseStageSelectScene(CStageSelectScene *self)
     {
         uk((CStage*)((byte*)self + 4));
         ajb((CTexture*)((byte*)self + 6112));
@@ -2514,9 +2514,9 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void *adp(CStoryScene *self, uint flags)
+    public static unsafe void *DeleteStoryScene(CStoryScene *self, uint flags)
     {
-        adl(self);
+        DestroyStoryScene(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2525,7 +2525,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void ads(CStoryScene *self)
+    public static unsafe void ReleaseStoryScene(CStoryScene *self)
     {
         ajb((CTexture*)((byte*)self + 540));
         ajb((CTexture*)((byte*)self + 584));
@@ -2539,9 +2539,9 @@ internal unsafe partial class Module
         agx((CSound*)((byte*)self + 840));
     }
 
-    public static unsafe void *adz(CTitleScene *self, uint flags)
+    public static unsafe void *DeleteTitleScene(CTitleScene *self, uint flags)
     {
-        adw(self);
+        DestroyTitleScene(self);
         if ((flags & 1u) != 0u)
         {
             delete(self);
@@ -2550,7 +2550,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void aec(CTitleScene *self)
+    public static unsafe void ReleaseTitleScene(CTitleScene *self)
     {
         for (int i = 0; i < 2; ++i)
         {

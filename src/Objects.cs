@@ -132,7 +132,7 @@ internal unsafe partial class Module
     {
         CEnemy *next = *(CEnemy**)((byte*)node + 1240);
         UnlinkNode(self, node, 1240);
-        sm(node, 1u);
+        DeleteEnemy(node, 1u);
         *(CEnemy**)((byte*)self + 8) = next;
     }
 
@@ -140,7 +140,7 @@ internal unsafe partial class Module
     {
         CItem *next = *(CItem**)((byte*)node + 572);
         UnlinkNode(self, node, 572);
-        abc(node, 1u);
+        DeleteItem(node, 1u);
         *(CItem**)((byte*)self + 8) = next;
     }
 
@@ -149,7 +149,7 @@ internal unsafe partial class Module
     {
         CShot *node = *(CShot**)((byte*)self + 8);
         *(CShot**)((byte*)self + 8) = (CShot*)UnlinkNode(self, node, 560);
-        pu(node, 1u);
+        DeleteShot(node, 1u);
     }
 
     public static unsafe void ListClear(PointSpriteList *self)
@@ -166,25 +166,25 @@ internal unsafe partial class Module
 
     public static unsafe void ListClear(ShotList *self)
     {
-        DeleteNodes(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&pu);
+        DeleteNodes(self, 560, (delegate*<void*, uint, void*>)(delegate*<CShot*, uint, void*>)&DeleteShot);
         ListInit(self);
     }
 
     public static unsafe void ListClear(EnemyList *self)
     {
-        DeleteNodes(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&sm);
+        DeleteNodes(self, 1240, (delegate*<void*, uint, void*>)(delegate*<CEnemy*, uint, void*>)&DeleteEnemy);
         ListInit(self);
     }
 
     public static unsafe void ListClear(ThingList *self)
     {
-        DeleteNodes(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&abb);
+        DeleteNodes(self, 436, (delegate*<void*, uint, void*>)(delegate*<CThing*, uint, void*>)&DeleteThing);
         ListInit(self);
     }
 
     public static unsafe void ListClear(ItemList *self)
     {
-        DeleteNodes(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&abc);
+        DeleteNodes(self, 572, (delegate*<void*, uint, void*>)(delegate*<CItem*, uint, void*>)&DeleteItem);
         ListInit(self);
     }
 
@@ -543,10 +543,10 @@ internal unsafe partial class Module
         return (D3DXVec3Length(my((D3DXVECTOR3*)((byte*)self + 76), &d, &Position)));
     }
 
-    public static unsafe void sn(CEnemy *self)
+    public static unsafe void DestroyEnemy(CEnemy *self)
     {
         rz((CSkinObject*)((byte*)self + 444));
-        pg((CObject*)self);
+        DestroyObject((CObject*)self);
         ahx((COBB*)((byte*)self + 532));
         ahx((COBB*)((byte*)self + 852));
     }
@@ -755,33 +755,33 @@ internal unsafe partial class Module
         return (1000f - dist);
     }
 
-    public static unsafe void zj(CGameScene *self)
+    public static unsafe void DestroyGameScene(CGameScene *self)
     {
-        zt(self);
+        ReleaseGameScene(self);
     }
 
-    public static unsafe void abr(CStageEditScene *self)
+    public static unsafe void DestroyStageEditScene(CStageEditScene *self)
     {
-        abz(self);
+        ReleaseStageEditScene(self);
     }
 
-    public static unsafe void acv(CStageSelectScene *self)
+    public static unsafe void DestroyStageSelectScene(CStageSelectScene *self)
     {
-        adc(self);
+        ReleaseStageSelectScene(self);
     }
 
-    public static unsafe void adl(CStoryScene *self)
+    public static unsafe void DestroyStoryScene(CStoryScene *self)
     {
-        ads(self);
+        ReleaseStoryScene(self);
     }
 
-    public static unsafe void adw(CTitleScene *self)
+    public static unsafe void DestroyTitleScene(CTitleScene *self)
     {
-        aec(self);
+        ReleaseTitleScene(self);
     }
 
-    public static unsafe void sq(CEndingScene *self)
+    public static unsafe void DestroyEndingScene(CEndingScene *self)
     {
-        sw(self);
+        ReleaseEndingScene(self);
     }
 }

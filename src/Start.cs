@@ -166,26 +166,26 @@ internal unsafe partial class Module
         switch (sceneNumber)
         {
         case 0:
-            adz((CTitleScene*)scene, 1u);
+            DeleteTitleScene((CTitleScene*)scene, 1u);
             break;
         case 1:
-            adp((CStoryScene*)scene, 1u);
+            DeleteStoryScene((CStoryScene*)scene, 1u);
             break;
         case 2:
-            acz((CStageSelectScene*)scene, 1u);
+            DeleteStageSelectScene((CStageSelectScene*)scene, 1u);
             break;
         case 3:
             aih((CPointSprites*)((byte*)scene + 16636));
-            zq((CGameScene*)scene, 1u);
+            DeleteGameScene((CGameScene*)scene, 1u);
             break;
         case 4:
-            st((CEndingScene*)scene, 1u);
+            DeleteEndingScene((CEndingScene*)scene, 1u);
             break;
         case 5:
-            abi((COptionScene*)scene, 1u);
+            DeleteOptionScene((COptionScene*)scene, 1u);
             break;
         case 6:
-            abt((CStageEditScene*)scene, 1u);
+            DeleteStageEditScene((CStageEditScene*)scene, 1u);
             break;
         }
 
@@ -409,7 +409,7 @@ internal unsafe partial class Module
         return (BackToTitle());
     }
 
-    // Game: members at the offsets zt releases; the point sprites at +16636.
+    // Game: members at the offsets ReleaseGameScene releases; the point sprites at +16636.
     public static unsafe void *NewGameScene()
     {
         byte *g = (byte*)@new(17236u);
