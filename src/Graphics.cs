@@ -58,7 +58,7 @@ internal unsafe partial class Module
 
         dev = *(IDirect3DDevice9**)self;
         D3DXCreateSprite(dev, (ID3DXSprite**)((byte*)self + 72));
-        abl(self, 16);
+        CreateFont(self, 16);
         D3DXVECTOR3 eye, at, up;
         mw(&eye, 0f, 10f, -20f);
         mw(&at, 0f, 0f, 0f);
@@ -72,14 +72,14 @@ internal unsafe partial class Module
 
     public static unsafe void BeginFrame(CDirectGraphics *self)
     {
-        IDirect3DDevice9 *device = oh(self);
+        IDirect3DDevice9 *device = GetDevice(self);
         ((delegate* unmanaged[Cdecl]<void*, uint, void*, uint, uint, float, uint, int>)com(device, 43))(device, 0u, null, 3u, 0xff000000u, 1f, 0u);
         ((delegate* unmanaged[Cdecl]<void*, int>)com(device, 41))(device);
     }
 
     public static unsafe void EndFrame(CDirectGraphics *self)
     {
-        IDirect3DDevice9 *device = oh(self);
+        IDirect3DDevice9 *device = GetDevice(self);
         ((delegate* unmanaged[Cdecl]<void*, int>)com(device, 42))(device);
         ((delegate* unmanaged[Cdecl]<void*, void*, void*, void*, void*, int>)com(device, 17))(device, null, null, null, null);
     }

@@ -577,12 +577,12 @@ internal unsafe partial class Module
         return (pOut);
     }
 
-    public static unsafe IDirect3DDevice9 *oh(CDirectGraphics *self)
+    public static unsafe IDirect3DDevice9 *GetDevice(CDirectGraphics *self)
     {
         return (*(IDirect3DDevice9**)self);
     }
 
-    public static unsafe IDirect3DTexture9 *oi(CTexture *self)
+    public static unsafe IDirect3DTexture9 *GetTexture(CTexture *self)
     {
         return (*(IDirect3DTexture9**)self);
     }
@@ -797,7 +797,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe CDirectGraphics *qd(CDirectGraphics *self)
+    public static unsafe CDirectGraphics *InitDirectGraphics(CDirectGraphics *self)
     {
         ou((D3DXMATRIX*)((byte*)self + 80));
         ou((D3DXMATRIX*)((byte*)self + 144));
@@ -810,12 +810,12 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe ID3DXSprite *qe(CDirectGraphics *self)
+    public static unsafe ID3DXSprite *GetSprite(CDirectGraphics *self)
     {
         return (*(ID3DXSprite**)((byte*)self + 72));
     }
 
-    public static unsafe CDirectSound *qf(CDirectSound *self)
+    public static unsafe CDirectSound *InitDirectSound(CDirectSound *self)
     {
         *(int*)self = 0;
         *(int*)((byte*)self + 4) = 0;
@@ -823,19 +823,19 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void qg(CDirectSound *self)
+    public static unsafe void DestroyDirectSound(CDirectSound *self)
     {
-        agq(self);
+        ReleaseDirectSound(self);
     }
 
-    public static unsafe CSound *qh(CSound *self)
+    public static unsafe CSound *InitSound(CSound *self)
     {
         *(int*)self = 0;
         *(int*)((byte*)self + 4) = 0;
         return (self);
     }
 
-    public static unsafe CTexture *qi(CTexture *self)
+    public static unsafe CTexture *InitTexture(CTexture *self)
     {
         of((D3DXVECTOR2*)((byte*)self + 8));
         *(int*)self = 0;
@@ -843,12 +843,12 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe CApp *qn(CApp *self)
+    public static unsafe CApp *InitApp(CApp *self)
     {
-        qh((CSound*)self);
-        qh((CSound*)((byte*)self + 8));
-        qh((CSound*)((byte*)self + 16));
-        qh((CSound*)((byte*)self + 24));
+        InitSound((CSound*)self);
+        InitSound((CSound*)((byte*)self + 8));
+        InitSound((CSound*)((byte*)self + 16));
+        InitSound((CSound*)((byte*)self + 24));
         GetCurrentDirectoryA(512u, (sbyte*)((byte*)self + 36));
         *(int*)((byte*)self + 32) = 0;
         *(int*)((byte*)self + 548) = 0;
@@ -857,7 +857,7 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void qy(CApp *self)
+    public static unsafe void ReleaseApp(CApp *self)
     {
         agx((CSound*)self);
         agx((CSound*)((byte*)self + 8));
@@ -1124,12 +1124,12 @@ internal unsafe partial class Module
         return (Dam);
     }
 
-    public static unsafe void tm(CApp *self)
+    public static unsafe void PlayEnterSound(CApp *self)
     {
         agt((CSound*)self, 0, false);
     }
 
-    public static unsafe void tn(CApp *self)
+    public static unsafe void PlayCancelSound(CApp *self)
     {
         agt((CSound*)((byte*)self + 8), 0, false);
     }
@@ -2244,17 +2244,17 @@ internal unsafe partial class Module
     {
     }
 
-    public static unsafe ID3DXFont *abk(CDirectGraphics *self)
+    public static unsafe ID3DXFont *GetFont(CDirectGraphics *self)
     {
         return (*(ID3DXFont**)((byte*)self + 76));
     }
 
-    public static unsafe void abl(CDirectGraphics *self, int size)
+    public static unsafe void CreateFont(CDirectGraphics *self, int size)
     {
         D3DXCreateFontA(*(IDirect3DDevice9**)self, size, 0u, 0u, 1u, 0, 1u, 0u, 0u, 0u, null, (ID3DXFont**)((byte*)self + 76));
     }
 
-    public static unsafe CXFile *abm(CXFile *self)
+    public static unsafe CXFile *InitXFile(CXFile *self)
     {
         mw((D3DXVECTOR3*)((byte*)self + 16));
         mw((D3DXVECTOR3*)((byte*)self + 28));
@@ -2409,12 +2409,12 @@ internal unsafe partial class Module
         return (self);
     }
 
-    public static unsafe void ack(CApp *self)
+    public static unsafe void PlayItemSound(CApp *self)
     {
         agt((CSound*)((byte*)self + 16), 0, false);
     }
 
-    public static unsafe void acl(CApp *self)
+    public static unsafe void PlayDefeatSound(CApp *self)
     {
         agt((CSound*)((byte*)self + 24), 0, false);
     }
@@ -2887,7 +2887,7 @@ internal unsafe partial class Module
         *(sbyte*)((byte*)self + 8273) = 0;
     }
 
-    public static unsafe IDirectSound8 *ago(CDirectSound *self)
+    public static unsafe IDirectSound8 *GetSoundDevice(CDirectSound *self)
     {
         return (*(IDirectSound8**)self);
     }

@@ -29,7 +29,7 @@ internal unsafe partial class Module
         Release((void**)self);
     }
 
-    public static unsafe void agq(CDirectSound *self)
+    public static unsafe void ReleaseDirectSound(CDirectSound *self)
     {
         Release((void**)self);
     }
@@ -96,7 +96,7 @@ internal unsafe partial class Module
             return (false);
         }
 
-        IDirectSound8 *d = ago(self);
+        IDirectSound8 *d = GetSoundDevice(self);
         // DSSCL_PRIORITY
         return (((delegate* unmanaged[Cdecl]<void*, HWND__*, uint, int>)com(d, 6))(d, hWnd, 2u) >= 0);
     }
@@ -112,7 +112,7 @@ internal unsafe partial class Module
         if (r >= 0)
         {
             // DSBUFFERDESC: dwSize, dwBufferBytes = the data chunk's size, lpwfxFormat
-            IDirectSound8 *d = ago(ds);
+            IDirectSound8 *d = GetSoundDevice(ds);
             *(uint*)bd = 36u;
             *(uint*)(bd + 8) = *(uint*)((byte*)w + 12);
             *(tWAVEFORMATEX**)(bd + 16) = *(tWAVEFORMATEX**)w;

@@ -48,11 +48,11 @@ internal unsafe partial class Module
         window = CreateWindowExA(0u, name, name, 0xCF0000u, 0, 0, 640, 480, null, null, null, null);
         ShowWindow(window, 1);
         UpdateWindow(window);
-        graphics = qd((CDirectGraphics*)@new(208u));
+        graphics = InitDirectGraphics((CDirectGraphics*)@new(208u));
         CreateDevice(graphics, window);
-        directSound = qf((CDirectSound*)@new(12u));
+        directSound = InitDirectSound((CDirectSound*)@new(12u));
         CreateSoundDevice(directSound, window);
-        app = qn((CApp*)@new(556u));
+        app = InitApp((CApp*)@new(556u));
         LoadSounds((CSound*)app, 4);
         optionLevel = (int)GetPrivateProfileIntA(AnsiString("option"), AnsiString("level"), 0, AnsiString("./option.ini"));
         timeBeginPeriod(1u);
@@ -89,8 +89,8 @@ internal unsafe partial class Module
         }
 
         ChangeScene(-1);
-        qy(app);
-        qg(directSound);
+        ReleaseApp(app);
+        DestroyDirectSound(directSound);
         ReleaseGraphics(graphics);
         delete(app);
         delete(directSound);
@@ -101,7 +101,7 @@ internal unsafe partial class Module
     // Back to the title, with the app's cancel sound.
     public static unsafe int BackToTitle()
     {
-        tn(app);
+        PlayCancelSound(app);
         return (0);
     }
 
@@ -223,8 +223,8 @@ internal unsafe partial class Module
     {
         for (int i = 0; i < n; ++i)
         {
-            qi(tex + i);
-            LoadTexture(tex + i, oh(graphics), texFile);
+            InitTexture(tex + i);
+            LoadTexture(tex + i, GetDevice(graphics), texFile);
         }
     }
 
@@ -232,7 +232,7 @@ internal unsafe partial class Module
     {
         for (int i = 0; i < n; ++i)
         {
-            qh(snd + i);
+            InitSound(snd + i);
             LoadSound(snd + i, directSound, soundFile);
         }
     }
@@ -241,8 +241,8 @@ internal unsafe partial class Module
     {
         for (int i = 0; i < n; ++i)
         {
-            abm(x + i);
-            LoadMesh(x + i, oh(graphics), file);
+            InitXFile(x + i);
+            LoadMesh(x + i, GetDevice(graphics), file);
         }
     }
 
@@ -276,7 +276,7 @@ internal unsafe partial class Module
         DrawTextures((CTexture*)((byte*)self + 44), 7, 0f);
         if (KeyDown('\r'))
         {
-            tm(app);
+            PlayEnterSound(app);
             return (1);
         }
 
@@ -390,7 +390,7 @@ internal unsafe partial class Module
         DrawMesh((CXFile*)(s + 84), (D3DXMATRIX*)(s + 16));
         DrawTextures((CTexture*)(s + 29160), 2, 300f);
         DrawTextures((CTexture*)(s + 29248 + *(int*)(s + 6520) * 1320), 30, 300f);
-        DrawText(abk(graphics), (sbyte*)(s + 28384), 0, 0);
+        DrawText(GetFont(graphics), (sbyte*)(s + 28384), 0, 0);
         if (!KeyDown('\r'))
         {
             return (6);
@@ -438,7 +438,7 @@ internal unsafe partial class Module
         un(st, ef);
         ow((CMatrix*)ch);
         acj((CSkinXFile*)((byte*)ch + 432));
-        LoadSkinMesh((CSkinXFile*)((byte*)ch + 432), oh(graphics), charaModel);
+        LoadSkinMesh((CSkinXFile*)((byte*)ch + 432), GetDevice(graphics), charaModel);
         ry((CSkinObject*)((byte*)ch + 460));
         SetSkinMesh((CSkinObject*)((byte*)ch + 460), (CSkinXFile*)((byte*)ch + 432));
         LoadSounds((CSound*)((byte*)ch + 492), 24);
@@ -462,7 +462,7 @@ internal unsafe partial class Module
         for (i = 0; i < 30; ++i)
         {
             acj((CSkinXFile*)((byte*)en + 12 + i * 28));
-            LoadSkinMesh((CSkinXFile*)((byte*)en + 12 + i * 28), oh(graphics), enemyModel);
+            LoadSkinMesh((CSkinXFile*)((byte*)en + 12 + i * 28), GetDevice(graphics), enemyModel);
         }
 
         xs(en, ch);
@@ -630,7 +630,7 @@ internal unsafe partial class Module
             if (ya(en))
             {
                 aie(ps, (CTexture*)(g + 15752), *no(en, &q), p, 1f, 0.5f);
-                acl(app);
+                PlayDefeatSound(app);
                 xq(en);
             }
             else
@@ -685,7 +685,7 @@ internal unsafe partial class Module
 
                 yx(it);
                 vg(ch);
-                ack(app);
+                PlayItemSound(app);
             }
             else
             {
@@ -734,7 +734,7 @@ internal unsafe partial class Module
         mw(&eye, *(float*)at - (float)Math.Sin(r) * 40f, *(float*)((byte*)at + 4) + 30f, *(float*)((byte*)at + 8) - (float)Math.Cos(r) * 40f);
         mw(&up, 0f, 1f, 0f);
         D3DXMatrixLookAtLH((D3DXMATRIX*)v, &eye, at, &up);
-        ((delegate* unmanaged[Cdecl]<void*, int, D3DXMATRIX*, int>)com(oh(graphics), 44))(oh(graphics), 2, (D3DXMATRIX*)v);
+        ((delegate* unmanaged[Cdecl]<void*, int, D3DXMATRIX*, int>)com(GetDevice(graphics), 44))(GetDevice(graphics), 2, (D3DXMATRIX*)v);
         D3DXMatrixIdentity(bill);
         for (int i = 0; i < 3; ++i)
         {

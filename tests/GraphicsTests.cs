@@ -36,13 +36,13 @@ public unsafe class GraphicsTests
         Assert.IsTrue(*(void**)((byte*)skin + 8) == null && *(void**)((byte*)skin + 12) == null);
     }
 
-    // a BMP loads with its size, saves to a file; CreateDevice makes the font (abl) that abk hands out.
+    // a BMP loads with its size, saves to a file; CreateDevice makes the font (CreateFont) that GetFont hands out.
     [Test]
     public void TextureLoadsAndSavesAndFontIsMade()
     {
-        var g = Module.qd((CDirectGraphics*)Module.@new(208));
+        var g = Module.InitDirectGraphics((CDirectGraphics*)Module.@new(208));
         Assert.IsTrue(Module.CreateDevice(g, null));
-        Assert.IsTrue(Module.abk(g) != null);
+        Assert.IsTrue(Module.GetFont(g) != null);
         var bmp = new byte[60];
         bmp[0] = (byte)'B';
         bmp[1] = (byte)'M';
@@ -51,13 +51,13 @@ public unsafe class GraphicsTests
         bmp[28] = 24;
         File.WriteAllBytes("g.bmp", bmp);
         File.Delete("g2.bmp");
-        var t = Module.qi((CTexture*)Module.@new(44));
-        Assert.IsTrue(Module.LoadTexture(t, Module.oh(g), S("g.bmp")));
+        var t = Module.InitTexture((CTexture*)Module.@new(44));
+        Assert.IsTrue(Module.LoadTexture(t, Module.GetDevice(g), S("g.bmp")));
         Assert.AreEqual(new[] { 2, 1 }, new[] { *(int*)((byte*)t + 16), *(int*)((byte*)t + 20) });
         Module.ajc(t, S("g2.bmp"), 0);
         Assert.AreEqual(bmp, File.ReadAllBytes("g2.bmp"));
         Module.ajb(t);
-        Assert.IsFalse(Module.LoadTexture(t, Module.oh(g), S("missing.bmp")));
+        Assert.IsFalse(Module.LoadTexture(t, Module.GetDevice(g), S("missing.bmp")));
         Module.ReleaseGraphics(g);
     }
 

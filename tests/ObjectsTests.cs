@@ -27,7 +27,7 @@ public unsafe class ObjectsTests
 
     static void Skin(CSkinXFile *s, string file)
     {
-        if (Module.dev == null) Module.CreateDevice(Module.qd((CDirectGraphics*)Module.@new(208)), null);
+        if (Module.dev == null) Module.CreateDevice(Module.InitDirectGraphics((CDirectGraphics*)Module.@new(208)), null);
         fixed (byte *f = System.Text.Encoding.ASCII.GetBytes("../data/model/" + file + "\0")) Assert.IsTrue(Module.LoadSkinMesh(Module.acj(s), Module.dev, (sbyte*)f));
     }
 

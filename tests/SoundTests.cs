@@ -54,8 +54,8 @@ public unsafe class SoundTests
         Assert.True(*(void**)w == null);
         Module.delete(w);
 
-        var ds = Module.qf((CDirectSound*)Module.@new(12));
-        var s = Module.qh((CSound*)Module.@new(8));
+        var ds = Module.InitDirectSound((CDirectSound*)Module.@new(12));
+        var s = Module.InitSound((CSound*)Module.@new(8));
         Assert.True(Module.CreateSoundDevice(ds, null));
         fixed (byte* n = name) Assert.True(Module.LoadSound(s, ds, (sbyte*)n));
         void* p = *(void**)s, p1, p2;
@@ -66,7 +66,7 @@ public unsafe class SoundTests
         Module.agw(s);
         Module.agx(s);
         Assert.True(*(void**)s == null);
-        Module.agq(ds);
+        Module.ReleaseDirectSound(ds);
         Assert.True(*(void**)ds == null);
         Module.delete(s);
         Module.delete(ds);
