@@ -610,7 +610,7 @@ internal unsafe partial class Module
         return (false);
     }
 
-    public static unsafe void ot(CItem *self, int Hp, int Atk, int Def, float Spd, int Time)
+    public static unsafe void SetStatus(CItem *self, int Hp, int Atk, int Def, float Spd, int Time)
     {
         *(int*)((byte*)self + 552) = Hp;
         *(int*)((byte*)self + 556) = Atk;
@@ -1436,7 +1436,7 @@ internal unsafe partial class Module
         *(bool*)((byte*)self + 829) = type;
     }
 
-    public static unsafe void vp(CChara *self, int Plus)
+    public static unsafe void AddHp(CChara *self, int Plus)
     {
         *(int*)((byte*)self + 684) += Plus;
         if (*(int*)((byte*)self + 684) > 1000)
@@ -1445,19 +1445,19 @@ internal unsafe partial class Module
         }
     }
 
-    public static unsafe void vq(CChara *self, int Plus, int Time)
+    public static unsafe void SetAtkPlus(CChara *self, int Plus, int Time)
     {
         *(int*)((byte*)self + 696) = Plus;
         *(int*)((byte*)self + 712) = Time;
     }
 
-    public static unsafe void vr(CChara *self, int Plus, int Time)
+    public static unsafe void SetDefPlus(CChara *self, int Plus, int Time)
     {
         *(int*)((byte*)self + 700) = Plus;
         *(int*)((byte*)self + 716) = Time;
     }
 
-    public static unsafe void vs(CChara *self, float Plus, int Time)
+    public static unsafe void SetSpdPlus(CChara *self, float Plus, int Time)
     {
         *(float*)((byte*)self + 704) = Plus;
         *(int*)((byte*)self + 720) = Time;
@@ -1601,17 +1601,17 @@ internal unsafe partial class Module
         return (2);
     }
 
-    public static unsafe int wd(CChara *self)
+    public static unsafe int GetHp(CChara *self)
     {
         return (*(int*)((byte*)self + 684));
     }
 
-    public static unsafe int we(CChara *self)
+    public static unsafe int GetAtk(CChara *self)
     {
         return (*(int*)((byte*)self + 688));
     }
 
-    public static unsafe int wf(CChara *self)
+    public static unsafe int GetDef(CChara *self)
     {
         return (*(int*)((byte*)self + 692));
     }
@@ -1621,27 +1621,27 @@ internal unsafe partial class Module
         return (*(int*)((byte*)self + 832));
     }
 
-    public static unsafe int wh(CChara *self)
+    public static unsafe int GetAtkPlus(CChara *self)
     {
         return (*(int*)((byte*)self + 696));
     }
 
-    public static unsafe int wi(CChara *self)
+    public static unsafe int GetDefPlus(CChara *self)
     {
         return (*(int*)((byte*)self + 700));
     }
 
-    public static unsafe int wj(CChara *self)
+    public static unsafe int GetAtkTime(CChara *self)
     {
         return (*(int*)((byte*)self + 712));
     }
 
-    public static unsafe int wk(CChara *self)
+    public static unsafe int GetDefTime(CChara *self)
     {
         return (*(int*)((byte*)self + 716));
     }
 
-    public static unsafe int wl(CChara *self)
+    public static unsafe int GetSpdTime(CChara *self)
     {
         return (*(int*)((byte*)self + 720));
     }
@@ -1759,17 +1759,17 @@ internal unsafe partial class Module
         return (*(int*)((byte*)self + 472));
     }
 
-    public static unsafe int xg(CEnemy *self)
+    public static unsafe int GetHp(CEnemy *self)
     {
         return (*(int*)((byte*)self + 476));
     }
 
-    public static unsafe int xh(CEnemy *self)
+    public static unsafe int GetAtk(CEnemy *self)
     {
         return (*(int*)((byte*)self + 480));
     }
 
-    public static unsafe int xi(CEnemy *self)
+    public static unsafe int GetDef(CEnemy *self)
     {
         return (*(int*)((byte*)self + 484));
     }
@@ -1841,14 +1841,14 @@ internal unsafe partial class Module
         return (result);
     }
 
-    public static unsafe int xw(CEnemys *self)
+    public static unsafe int GetAtk(CEnemys *self)
     {
-        return (xh(*(CEnemy**)((byte*)self + 8)));
+        return (GetAtk(*(CEnemy**)((byte*)self + 8)));
     }
 
-    public static unsafe int xx(CEnemys *self)
+    public static unsafe int GetDef(CEnemys *self)
     {
-        return (xi(*(CEnemy**)((byte*)self + 8)));
+        return (GetDef(*(CEnemy**)((byte*)self + 8)));
     }
 
     public static unsafe bool xy(CEnemys *self, int i)
@@ -1863,7 +1863,7 @@ internal unsafe partial class Module
 
     public static unsafe bool ya(CEnemys *self)
     {
-        if (xg(*(CEnemy**)((byte*)self + 8)) <= 0)
+        if (GetHp(*(CEnemy**)((byte*)self + 8)) <= 0)
         {
             return (true);
         }
@@ -1965,32 +1965,32 @@ internal unsafe partial class Module
         return (ret);
     }
 
-    public static unsafe int yo(CItem *self)
+    public static unsafe int GetNum(CItem *self)
     {
         return (*(int*)((byte*)self + 548));
     }
 
-    public static unsafe int yp(CItem *self)
+    public static unsafe int GetHp(CItem *self)
     {
         return (*(int*)((byte*)self + 552));
     }
 
-    public static unsafe int yq(CItem *self)
+    public static unsafe int GetAtk(CItem *self)
     {
         return (*(int*)((byte*)self + 556));
     }
 
-    public static unsafe int yr(CItem *self)
+    public static unsafe int GetDef(CItem *self)
     {
         return (*(int*)((byte*)self + 560));
     }
 
-    public static unsafe float ys(CItem *self)
+    public static unsafe float GetSpd(CItem *self)
     {
         return (*(float*)((byte*)self + 564));
     }
 
-    public static unsafe int yt(CItem *self)
+    public static unsafe int GetTime(CItem *self)
     {
         return (*(int*)((byte*)self + 568));
     }
@@ -1999,14 +1999,14 @@ internal unsafe partial class Module
     {
         ListAdd((ItemList*)self);
         oq(*(CItem**)((byte*)self + 8), Tex, Pos, Num);
-        ot(*(CItem**)((byte*)self + 8), Hp, Atk, Def, Spd, Time);
+        SetStatus(*(CItem**)((byte*)self + 8), Hp, Atk, Def, Spd, Time);
     }
 
     public static unsafe void yu(CItems *self, CXFile *cx, D3DXVECTOR3 Pos, int Atk, int Num)
     {
         ListAdd((ItemList*)self);
         oq(*(CItem**)((byte*)self + 8), cx, Pos, Num);
-        ot(*(CItem**)((byte*)self + 8), 0, Atk, 0, 0f, 0);
+        SetStatus(*(CItem**)((byte*)self + 8), 0, Atk, 0, 0f, 0);
     }
 
     public static unsafe void yv(CItems *self, D3DXMATRIX Bill)
@@ -2024,34 +2024,34 @@ internal unsafe partial class Module
         ListRemove((ItemList*)self, *(CItem**)((byte*)self + 8));
     }
 
-    public static unsafe int yy(CItems *self)
+    public static unsafe int GetNum(CItems *self)
     {
-        return (yo(*(CItem**)((byte*)self + 8)));
+        return (GetNum(*(CItem**)((byte*)self + 8)));
     }
 
-    public static unsafe int yz(CItems *self)
+    public static unsafe int GetHp(CItems *self)
     {
-        return (yp(*(CItem**)((byte*)self + 8)));
+        return (GetHp(*(CItem**)((byte*)self + 8)));
     }
 
-    public static unsafe int za(CItems *self)
+    public static unsafe int GetAtk(CItems *self)
     {
-        return (yq(*(CItem**)((byte*)self + 8)));
+        return (GetAtk(*(CItem**)((byte*)self + 8)));
     }
 
-    public static unsafe int zb(CItems *self)
+    public static unsafe int GetDef(CItems *self)
     {
-        return (yr(*(CItem**)((byte*)self + 8)));
+        return (GetDef(*(CItem**)((byte*)self + 8)));
     }
 
-    public static unsafe float zc(CItems *self)
+    public static unsafe float GetSpd(CItems *self)
     {
-        return (ys(*(CItem**)((byte*)self + 8)));
+        return (GetSpd(*(CItem**)((byte*)self + 8)));
     }
 
-    public static unsafe int zd(CItems *self)
+    public static unsafe int GetTime(CItems *self)
     {
-        return (yt(*(CItem**)((byte*)self + 8)));
+        return (GetTime(*(CItem**)((byte*)self + 8)));
     }
 
     public static unsafe D3DXVECTOR3 *zf(CItems *self, D3DXVECTOR3 *result)
@@ -2579,7 +2579,7 @@ internal unsafe partial class Module
         return (*(float*)((byte*)self + 768));
     }
 
-    public static unsafe float aef(CChara *self)
+    public static unsafe float GetSpdPlus(CChara *self)
     {
         return (*(float*)((byte*)self + 704));
     }

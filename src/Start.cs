@@ -445,7 +445,7 @@ internal unsafe partial class Module
         SetObjectBox((CObject*)ch, mw(&p, -1f, 0f, -1f), mw(&q, 1f, 3f, 1f));
         vl(ch, en);
         vm(ch, sw);
-        vp(ch, 1000);
+        AddHp(ch, 1000);
         *(CChara**)sw = ch;
         LoadTextures((CTexture*)((byte*)sw + 8288), 2);
         for (i = 0; i < 5; ++i)
@@ -541,19 +541,19 @@ internal unsafe partial class Module
         }
 
         // the boosts run out: each time counts down, and its plus goes back to 0 with it
-        if (wj(ch) > 0)
+        if (GetAtkTime(ch) > 0)
         {
-            vq(ch, wj(ch) > 1 ? wh(ch) : 0, wj(ch) - 1);
+            SetAtkPlus(ch, GetAtkTime(ch) > 1 ? GetAtkPlus(ch) : 0, GetAtkTime(ch) - 1);
         }
 
-        if (wk(ch) > 0)
+        if (GetDefTime(ch) > 0)
         {
-            vr(ch, wk(ch) > 1 ? wi(ch) : 0, wk(ch) - 1);
+            SetDefPlus(ch, GetDefTime(ch) > 1 ? GetDefPlus(ch) : 0, GetDefTime(ch) - 1);
         }
 
-        if (wl(ch) > 0)
+        if (GetSpdTime(ch) > 0)
         {
-            vs(ch, wl(ch) > 1 ? aef(ch) : 0f, wl(ch) - 1);
+            SetSpdPlus(ch, GetSpdTime(ch) > 1 ? GetSpdPlus(ch) : 0f, GetSpdTime(ch) - 1);
         }
 
         if (KeyHeld(' '))
@@ -611,7 +611,7 @@ internal unsafe partial class Module
             {
                 if (xb(sw, i) && BoxesHit(ww(sw, &a, i), xu(en, &b)))
                 {
-                    xp(en, DamageCalculation(wy(sw, i) + wh(ch), xx(en)));
+                    xp(en, DamageCalculation(wy(sw, i) + GetAtkPlus(ch), GetDef(en)));
                     xo(en, *ov(D3DXVec3Normalize(&q, my(no(en, &q), &q, &p)), 0.5f));
                     pe(ef, (CTexture*)(g + 15664), 1, 1, 1, 1, 1, 1, *no(en, &q), 0);
                     ug(ef, 255, 5);
@@ -622,7 +622,7 @@ internal unsafe partial class Module
             {
                 if (xy(en, i) && BoxesHit(xv(en, &a, i), ts((CObject*)ch, &b)))
                 {
-                    vp(ch, -DamageCalculation(xw(en), wf(ch) + wi(ch)));
+                    AddHp(ch, -DamageCalculation(GetAtk(en), GetDef(ch) + GetDefPlus(ch)));
                     vf(ch);
                 }
             }
@@ -646,7 +646,7 @@ internal unsafe partial class Module
             pn(ss);
             if (BoxesHit(uy(ss, &a), ts((CObject*)ch, &b)))
             {
-                vp(ch, -DamageCalculation(ux(ss), wf(ch) + wi(ch)));
+                AddHp(ch, -DamageCalculation(ux(ss), GetDef(ch) + GetDefPlus(ch)));
                 ph(ss);
             }
 
@@ -671,16 +671,16 @@ internal unsafe partial class Module
             yv(it, bill);
             if (D3DXVec3Length(my(zf(it, &q), &q, &p)) < 10f)
             {
-                if (yy(it) > 0)
+                if (GetNum(it) > 0)
                 {
-                    wu(sw, yy(it) - 1, za(it));
+                    wu(sw, GetNum(it) - 1, GetAtk(it));
                 }
                 else
                 {
-                    vp(ch, yz(it));
-                    vq(ch, za(it), zd(it));
-                    vr(ch, zb(it), zd(it));
-                    vs(ch, zc(it), zd(it));
+                    AddHp(ch, GetHp(it));
+                    SetAtkPlus(ch, GetAtk(it), GetTime(it));
+                    SetDefPlus(ch, GetDef(it), GetTime(it));
+                    SetSpdPlus(ch, GetSpd(it), GetTime(it));
                 }
 
                 yx(it);
@@ -700,7 +700,7 @@ internal unsafe partial class Module
         }
 
         DrawMesh((CXFile*)((byte*)st + 80), (D3DXMATRIX*)((byte*)st + 12));
-        if (wd(ch) <= 0)
+        if (GetHp(ch) <= 0)
         {
             vi(ch);
             return (0);
@@ -715,7 +715,7 @@ internal unsafe partial class Module
     {
         D3DXVECTOR3 p;
         double a = tr((CObject*)ch) * Math.PI / 180;
-        float v = 0.5f + aef(ch);
+        float v = 0.5f + GetSpdPlus(ch);
         float x = *(float*)ne((CObject*)ch, &p) + (float)Math.Sin(a) * v;
         float z = *(float*)((byte*)&p + 8) + (float)Math.Cos(a) * v;
         if (x >= 0f && x < 240f && z >= 0f && z < 240f && !up(st, (int)(z / 8f), (int)(x / 8f)))

@@ -76,9 +76,9 @@ public unsafe class ObjectsTests
         Module.nx(ch);
         for (; !Module.nd((CObject*)ch); ++g) { }
         Assert.AreEqual(new[] { 5, 15 }, new[] { f, g });
-        Module.vp(ch, 1200);
+        Module.AddHp(ch, 1200);
         Module.vf(ch);
-        Assert.AreEqual(new[] { 1000, 14 }, new[] { Module.wd(ch), *(int*)((byte*)ch + 796) });
+        Assert.AreEqual(new[] { 1000, 14 }, new[] { Module.GetHp(ch), *(int*)((byte*)ch + 796) });
         Module.to((CObject*)ch, V(10, 2, 20));
         D3DXVECTOR3 min = V(-1, 0, -1), max = V(1, 2, 3);
         Module.SetObjectBox((CObject*)ch, &min, &max);
@@ -157,7 +157,7 @@ public unsafe class ObjectsTests
         Module.xo(en, V(0, 0, 5));
         for (int f = 0; f < 45; ++f) Module.sh(en, false);
         Module.ListBegin((EnemyList*)en);
-        Assert.AreEqual(new object[] { true, 70, false }, new object[] { Module.xz(en), Module.xg(Module.ListCurrent((EnemyList*)en)), Module.ya(en) });
+        Assert.AreEqual(new object[] { true, 70, false }, new object[] { Module.xz(en), Module.GetHp(Module.ListCurrent((EnemyList*)en)), Module.ya(en) });
         Assert.AreEqual(8f, Module.nn(en, V(100, 0, 100)), 0.06);
         Module.xp(en, 70);
         bool dead = Module.ya(en);
@@ -216,7 +216,7 @@ public unsafe class ObjectsTests
         Module.yx(it);
         Module.ListBegin((ItemList*)it);
         D3DXVECTOR3 p;
-        Assert.AreEqual(new[] { 0f, 1f }, new[] { Module.yy(it), F(Module.zf(it, &p), 0) });
+        Assert.AreEqual(new[] { 0f, 1f }, new[] { Module.GetNum(it), F(Module.zf(it, &p), 0) });
         Module.yw(it);
         var th = Module.acu((CThings*)Module.@new(12));
         for (f = 0; f < 3; ++f) Module.yg(th, V(f, 0, 0));
