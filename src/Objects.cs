@@ -89,6 +89,11 @@ internal unsafe partial class Module
         *(CPointSprite**)((byte*)self + 8) = *(CPointSprite**)((byte*)*(CPointSprite**)((byte*)self + 8) + 124);
     }
 
+    public static unsafe void ListNext(ItemList *self)
+    {
+        *(CItem**)((byte*)self + 8) = *(CItem**)((byte*)*(CItem**)((byte*)self + 8) + 572);
+    }
+
     public static unsafe void ListAdd(PointSpriteList *self)
     {
         aia((CPointSprite*)AddNode(self, 128u, 124));

@@ -689,7 +689,7 @@ internal unsafe partial class Module
             }
             else
             {
-                *(CItem**)((byte*)it + 8) = *(CItem**)((byte*)ListCurrent((ItemList*)it) + 572);
+                ListNext((ItemList*)it);
             }
         }
 
